@@ -1,0 +1,11 @@
+namespace Dradato.Unity.EditorAttributes
+{
+	using UnityEngine;
+
+	public class StateInspectorAttribute : PropertyAttribute 
+	{
+		public StateInspectorAttribute()
+		{
+		}
+	}
+}

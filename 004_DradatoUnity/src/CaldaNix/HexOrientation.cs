@@ -1,0 +1,8 @@
+namespace Dradato.Unity.CaldaNix
+{
+    public enum HexOrientation
+    { 
+        Flat,
+        Pointy
+    }
+}

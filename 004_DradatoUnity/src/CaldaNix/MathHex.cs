@@ -1,0 +1,5 @@
+namespace Dradato.Unity.CaldaNix {
+    public class MathHex {
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dradato.Unity.Components
+{
+    public interface IIdleTimeout
+    {
+        void idleTimeoutReached();
+        void idleTimeoutStop();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dradato.Unity.Components
+{
+    public interface ILocalable
+    {
+        void changeLanguage(string localecode);
+    }
+}

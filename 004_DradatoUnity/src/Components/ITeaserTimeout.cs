@@ -1,0 +1,8 @@
+namespace Dradato.Unity.Components
+{
+    public interface ITeaserTimeout 
+    {
+        void teaserTimeoutReached();
+        void teaserTimeoutStop();
+    }
+}

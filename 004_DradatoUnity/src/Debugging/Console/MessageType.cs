@@ -1,0 +1,8 @@
+namespace Dradato.Unity.Debugging.Console
+{
+    public enum MessageType {
+        Command = 0,
+        Error  = 1,
+        Output = 2
+    }
+}

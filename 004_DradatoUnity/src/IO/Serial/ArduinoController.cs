@@ -1,0 +1,7 @@
+namespace Dradato.Unity.IO.Serial
+{
+    public abstract class ArduinoController : AbstractSerialController
+    {
+    }
+
+}

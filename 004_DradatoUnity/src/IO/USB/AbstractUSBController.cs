@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Dradato.Unity.IO.USB {
+    
+    public abstract class AbstractUSBController : MonoBehaviour {
+
+    }
+}

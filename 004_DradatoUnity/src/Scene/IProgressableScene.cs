@@ -1,0 +1,7 @@
+namespace Dradato.Unity.Scene
+{
+    public interface IProgressableScene
+    {
+        void showProgress(params string[] progressMessage);
+    }
+}

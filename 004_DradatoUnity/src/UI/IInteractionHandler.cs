@@ -1,0 +1,7 @@
+namespace Dradato.Unity.UI
+{
+    public interface IInteractionHandler
+    {
+        void triggerInteraction();
+    }
+}
