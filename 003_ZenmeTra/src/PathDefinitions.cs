@@ -92,9 +92,9 @@ namespace ZenmeTra
         {
             // Appends ".enc" only when all four conditions hold, and the EndsWith check keeps the
             // suffix from being doubled. Example: under ALL_IS_ENCRYPTED_ALWAYS with
-            // CRYPTOMODE.NEVER, "user/a.xml" becomes "user/a.xml.enc", giving the URL
+            // CryptoMode.NEVER, "user/a.xml" becomes "user/a.xml.enc", giving the URL
             // "DATA/user/a.xml.enc". "static/logo.png" stays unchanged.
-            if ((!filepath.StartsWith(PathDefinitions.PATH_STATIC)) && (SecurityHelper.CurrentBehaviour == SecurityBehaviour.ALL_IS_ENCRYPTED_ALWAYS) && (SecurityHelper.DefaultCryptoMode == CRYPTOMODE.NEVER) && (!filepath.EndsWith(".enc")))
+            if ((!filepath.StartsWith(PathDefinitions.PATH_STATIC)) && (SecurityHelper.CurrentBehaviour == SecurityBehaviour.ALL_IS_ENCRYPTED_ALWAYS) && (SecurityHelper.DefaultCryptoMode == CryptoMode.NEVER) && (!filepath.EndsWith(".enc")))
             {
                 filepath = filepath + ".enc";
             }

@@ -8,7 +8,9 @@ namespace ZenmeTra.Security
 
 		DECRYPT_AFTER_DOWNLOAD,
 
-		AZURE_RMS
+		AZURE_RMS,
+
+		ALL_IS_ENCRYPTED_ALWAYS
 	}
 
 	public enum CryptoMode
@@ -19,6 +21,8 @@ namespace ZenmeTra.Security
 
 		ASSETSCRAMBLER,
 
-		RMS
+		RMS,
+
+		NEVER
 	}
 }

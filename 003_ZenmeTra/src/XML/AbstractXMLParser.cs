@@ -9,6 +9,7 @@
 namespace ZenmeTra.XML
 {
 	using System;
+	using System.Collections;
 	using System.Collections.Generic;
 	using System.IO;
 	
@@ -237,21 +238,19 @@ namespace ZenmeTra.XML
 			XmlReaderSettings settings = new XmlReaderSettings(); 
 			settings.ValidationType = ValidationType.Schema;
 
-			// The schema comes from the document's own schemaLocation hints. The settings carry no
-			// handler, so errors met during Load throw; only the later Validate call reports
-			// through validateDocEventHandler.
+			// The schema comes from the document's own schemaLocation hints, read through the
+			// resolver. The reader reports what it meets during Load through validateDocEventHandler.
 			settings.ValidationFlags = XmlSchemaValidationFlags.ProcessSchemaLocation;
+			settings.XmlResolver = new XmlUrlResolver();
+			ValidationEventHandler eventHandler = new ValidationEventHandler(validateDocEventHandler);
+			settings.ValidationEventHandler += eventHandler;
 			reader = XmlReader.Create(xmlFilename, settings);
 
-			ValidationEventHandler eventHandler = new ValidationEventHandler(validateDocEventHandler);
-			
 			// A local document is used, so the doc and rootNode fields set by loadDoc are left
 			// untouched.
 			XmlDocument doc = new XmlDocument() ;
 
 			doc.Load(reader) ;
-			
-			doc.Validate(eventHandler);
 			
 			ApplicationLogger.Instance.debug("AbstractXMLParser - validateDoc() is valid") ;
 			
@@ -276,6 +275,17 @@ namespace ZenmeTra.XML
 		}
 		
 		public abstract void parseNodes();
+		
+		/// <summary>
+		/// Loads the document, then parses it one step later, so a caller that runs the coroutine
+		/// frame by frame spreads the work. A document that fails to load is not parsed.
+		/// </summary>
+		public virtual IEnumerator loadAndParseDocAsync()
+		{
+			bool loaded = loadDoc();
+			yield return loaded;
+			if (loaded) parseNodes();
+		}
 		
 		public virtual void cleanUp()
 		{

@@ -1,7 +1,6 @@
 using System.Xml;
 using ZenmeTra.XML.Common;
 using ZenmeTra.Logging;
-using ZenmeTra.Unity;
 
 
 namespace ZenmeTra.XML.Config

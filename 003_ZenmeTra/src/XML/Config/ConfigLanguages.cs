@@ -57,6 +57,7 @@ namespace ZenmeTra.XML.Config
         public ConfigLanguages(System.Xml.XmlNode node, bool silent)
         {
             this.xmlNode = node;
+            this.docXml = node.OwnerDocument;
             this.isSilent = silent;
             this.parseNodes();
         }
@@ -151,6 +152,11 @@ namespace ZenmeTra.XML.Config
 			this.xmlNode = this.docXml.DocumentElement;
 
             this.parseNodes();
+        }
+
+        public void save(string filepath = null)
+        {
+            this.saveSnippet(filepath);
         }
 
         public void saveSnippet(string filepath = null)

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ZenmeTra.Common;
 using ZenmeTra.Logging;
 
 namespace ZenmeTra.XML.Config

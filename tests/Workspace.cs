@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One working folder for the whole run (the parts read DATA/ relative to it); Reset lays the
+    /// shipped system files anew and removes what earlier tests wrote.
+    /// </summary>
+    public static class Workspace
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "ecocheck-tests-" + Environment.ProcessId);
+
+        public static void Reset()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentUICulture = new CultureInfo("en-GB");
+            Directory.CreateDirectory(Root);
+            Directory.SetCurrentDirectory(Root);
+            if (Directory.Exists("DATA/user")) Directory.Delete("DATA/user", true);
+            Directory.CreateDirectory("DATA/logs");
+            Directory.CreateDirectory("DATA/system");
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "ZenmeTraData/system")))
+            {
+                File.Copy(file, Path.Combine("DATA/system", Path.GetFileName(file)), true);
+            }
+        }
+
+        public static string Write(string relativePath, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(relativePath)));
+            File.WriteAllText(relativePath, text);
+            return relativePath;
+        }
+    }
+}
