@@ -29,12 +29,12 @@ public class EcoSlider : MonoBehaviour {
         if (GetComponent<RectTransform>().localScale.x != 1) {
             GetComponent<RectTransform>().localScale = new Vector2(1, 1);
         }
-        string digitString = snapToCutomStep().ToString();
+        string digitString = string.Format(digitNo, snapToCutomStep());
         if(Application.systemLanguage == SystemLanguage.German || Application.systemLanguage == SystemLanguage.French) {
             digitString = digitString.Replace('.', ',');
         }
 
-        valueNote.text = string.Format(digitNo, digitString);
+        valueNote.text = digitString;
     }
 
     public void initSlider(EcoSliderValues values) {
