@@ -246,7 +246,7 @@ public static class EcoScenes
             text("LED", n.gameObject, null).text = "LED";
             n.transform.GetChild(0).gameObject.SetActive(false);
         }
-        display.info = button("InfoBtn", root, null, null);
+        display.info = button("DisplayInfoBtn", root, null, null);
         return root;
     }
 
