@@ -50,7 +50,7 @@ public static class EcoScenes
         GameObject content = obj("Content", calc.gameObject);
         content.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width - 60, 900);
         calc.title = tmp("Title", content, null, 48f);
-        scaler(calc.title.gameObject).scaleFontSize = true;
+        calc.title.gameObject.AddComponent<EcoScaler>();
         color(calc.title.gameObject, EcoColorDraw.EcoColor.darkBlue);
         calc.subtitle = tmp("Subtitle", content, null, 30f);
         calc.infoText = tmp("Info", content, null, 20f);
@@ -304,13 +304,6 @@ public static class EcoScenes
         if (onClick != null) b.onClick.AddListener(onClick);
         if (labelId != null) text("Text", go, labelId);
         return b;
-    }
-
-    static EcoScaler scaler(GameObject go)
-    {
-        EcoScaler s = go.AddComponent<EcoScaler>();
-        s.scaleFontSize = false;
-        return s;
     }
 
     static void color(GameObject go, EcoColorDraw.EcoColor c)
