@@ -103,6 +103,8 @@ public static class EcoScenes
         main.noMailServicePopUp = obj("MailPopUp", canvas);
         text("Text", main.noMailServicePopUp, "no_mail_service_text");
         button("CloseMailBtn", main.noMailServicePopUp, "close_btn", main.closeMailPopUp);
+        main.noMailServicePopUp.SetActive(false);
+        main.emailBtn.onClick.AddListener(() => main.noMailServicePopUp.SetActive(true));
 
         canvas.SetActive(true);
     }

@@ -257,6 +257,7 @@ namespace Tests.Eco
         public void E10_EmailWritesTheScreenshotAndOpensTheDataFolder()
         {
             EcoApp.Start();
+            Assert.False(EcoApp.Open("MailPopUp"));
             string bin = Path.Combine(Workspace.Root, "bin");
             string opened = Path.Combine(Workspace.Root, "opened.txt");
             File.Delete(opened);
@@ -277,6 +278,9 @@ namespace Tests.Eco
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
             for (int i = 0; i < 100 && !File.Exists(opened); i++) Thread.Sleep(50);
             Assert.Equal("/root," + EcoApp.ProgramData.Replace("/", "\\"), File.ReadAllText(opened).Trim());
+            Assert.True(EcoApp.Open("MailPopUp"));
+            EcoApp.Run("press CloseMailBtn");
+            Assert.False(EcoApp.Open("MailPopUp"));
         }
 
         [Fact]
@@ -335,6 +339,8 @@ namespace Tests.Eco
             Assert.Equal(new Color32(255, 255, 255, 255), (Color32)EcoApp.Find<EcoMenuItem>("EcoLine 25-6").title.color);
             Assert.Equal(new Color32(255, 255, 255, 255), (Color32)EcoApp.Find<Image>("EcoLine 25-4").color);
             Assert.Equal("Berechnen", EcoApp.Value("CalcBtn/Text"));
+            GameObject.Find("Canvas").transform.Find("MailPopUp").gameObject.SetActive(true);
+            EcoApp.Run("frames 1");
             Assert.Equal("Schließen", EcoApp.Value("MailPopUp/CloseMailBtn/Text"));
             Assert.Equal("17,3 h/Tag", EcoApp.Value(VALUES + "HoursDayEco"));
         }
