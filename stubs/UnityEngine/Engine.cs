@@ -438,7 +438,7 @@ namespace UnityEngine
         {
             if (value == null) return null;
             if (value is Object o) return map.TryGetValue(o, out Object m) ? m : o;
-            if (value is UnityEvent e) return e.CopyFor(map);
+            if (value is UnityEventBase e) return e.CopyFor(map);
             if (value is Array a && a.Rank == 1)
             {
                 Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

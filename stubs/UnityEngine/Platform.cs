@@ -45,7 +45,28 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        Escape = 27
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightShift = 303,
+        LeftShift = 304
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended
+    }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -68,7 +89,29 @@ namespace UnityEngine
         /// <summary>Mouse position in pixels, set by the host.</summary>
         public static Vector3 mousePosition { get; set; }
 
-        public static int touchCount { get { return 0; } }
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly HashSet<int> mouseButtons = new HashSet<int>();
+        static Touch[] touches = new Touch[0];
+
+        /// <summary>Sets what GetAxis returns for the axis (e.g. "Mouse ScrollWheel") until it is set again.</summary>
+        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
+
+        /// <summary>Holds (or releases) a mouse button until it is set again.</summary>
+        public static void SetMouseButton(int button, bool held)
+        {
+            if (held) mouseButtons.Add(button); else mouseButtons.Remove(button);
+        }
+
+        /// <summary>The touches on the screen until they are set again.</summary>
+        public static void SetTouches(params Touch[] current) { touches = current; }
+
+        public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float value) ? value : 0f; }
+
+        public static bool GetMouseButton(int button) { return mouseButtons.Contains(button); }
+
+        public static int touchCount { get { return touches.Length; } }
+
+        public static Touch GetTouch(int index) { return touches[index]; }
 
         internal static void NextFrame()
         {
@@ -88,6 +131,9 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             mousePosition = new Vector3(0f, 0f, 0f);
+            axes.Clear();
+            mouseButtons.Clear();
+            touches = new Touch[0];
         }
     }
 
@@ -99,8 +145,27 @@ namespace UnityEngine
         Unknown
     }
 
+    public enum RuntimePlatform
+    {
+        WindowsPlayer = 2,
+        WindowsEditor = 7
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>The memory available to the process, in megabytes.</summary>
+        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / 1024 / 1024); } }
+    }
+
     public static class Application
     {
+        /// <summary>The player settings' values, set by the host (a Windows player is assumed).</summary>
+        public static string productName { get; set; } = "";
+        public static string version { get; set; } = "";
+        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; } = -1;
+
         static string dataPathValue;
         static string streamingAssetsPathValue;
 
@@ -151,6 +216,10 @@ namespace UnityEngine
             dataPathValue = null;
             streamingAssetsPathValue = null;
             LastOpenedUrl = null;
+            productName = "";
+            version = "";
+            runInBackground = false;
+            targetFrameRate = -1;
         }
     }
 
@@ -181,7 +250,25 @@ namespace UnityEngine
             return registered.TryGetValue(path, out Object asset) ? asset : null;
         }
 
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
+        /// <summary>
+        /// A registered asset; for a Font, else the font file Resources/path.ttf (or .otf) under
+        /// Application.dataPath, as Unity finds assets in a Resources folder.
+        /// </summary>
+        public static T Load<T>(string path) where T : Object
+        {
+            if (Load(path) is T asset) return asset;
+            if (typeof(T) != typeof(Font)) return null;
+            foreach (string extension in new[] { ".ttf", ".otf" })
+            {
+                if (File.Exists(Application.dataPath + "/Resources/" + path + extension))
+                {
+                    Font font = new Font { name = Path.GetFileName(path) };
+                    registered[path] = font;
+                    return font as T;
+                }
+            }
+            return null;
+        }
 
         internal static void Reset() { registered.Clear(); }
     }
@@ -315,7 +402,8 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        RGB24
+        RGB24 = 3,
+        ARGB32 = 5
     }
 
     public class Texture : Object
@@ -327,11 +415,43 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        Color[] pixels;
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
         }
+
+        // The pixels, row by row from the bottom; made (clear) when first used or when the size changed.
+        Color[] Pixels()
+        {
+            if (pixels == null || pixels.Length != width * height) pixels = new Color[width * height];
+            return pixels;
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height) Pixels()[y * width + x] = color;
+        }
+
+        public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int row = 0; row < blockHeight; row++)
+                for (int col = 0; col < blockWidth; col++) SetPixel(x + col, y + row, colors[row * blockWidth + col]);
+        }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] block = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+                for (int col = 0; col < blockWidth; col++) block[row * blockWidth + col] = Pixels()[(y + row) * width + x + col];
+            return block;
+        }
+
+        public void Apply() { }
 
         /// <summary>Takes the picture's size from a PNG (IHDR) or JPEG (SOF) header; false if neither.</summary>
         public bool LoadImage(byte[] data)

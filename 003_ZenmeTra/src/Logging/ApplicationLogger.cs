@@ -27,7 +27,22 @@ namespace ZenmeTra.Logging
 			All,
 			Editor,
 			EditorWarning,
-			EditorError
+			EditorError,
+			// The names that the Unity library logs with: its levels that have a counterpart here
+			// point at it; critical and alert pass every threshold but Off; NOTICE and Normal come
+			// after the existing levels, whose numbers config files store; CMD stays above them all.
+			NONE = Off,
+			FATAL = FatalError,
+			ERROR = Error,
+			WARNING = Warning,
+			INFO = Info,
+			DEBUG = Debug,
+			ALL = All,
+			CRIT = -1,
+			ALERT = -2,
+			NOTICE = 11,
+			Normal = 12,
+			CMD = 13
 		};
 
 		/// <summary>

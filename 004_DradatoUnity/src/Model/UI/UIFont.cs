@@ -91,7 +91,7 @@ namespace Dradato.Unity.Model.UI
 
 			if (font == null)
 			{
-				Commons.Logging.ApplicationLogger.Instance.error("Font 'Fonts/" + name + "' not found in resources!");
+				ZenmeTra.Logging.ApplicationLogger.Instance.error("Font 'Fonts/" + name + "' not found in resources!");
 			}
 			return font;
 		}

@@ -24,7 +24,7 @@ namespace Dradato.Unity.Model.UI
 
 		public const string NODE_NAME = "view";
 
-		private Dictionary<string, Commons.XML.Common.NodeFile> files;
+		private Dictionary<string, ZenmeTra.XML.Common.NodeFile> files;
 
 		public UIWorldView (XmlNode node) : base(node)
 		{
@@ -44,7 +44,7 @@ namespace Dradato.Unity.Model.UI
 			{
 				firmapath = XMLUnityUI.Instance.Creator + "/";
 			}
-			return PathDefinitions.pathDataROnly() + firmapath + AbstractXMLParser.getLocalizedValue<Commons.XML.Common.NodeFile>(files, localecode).Src;
+			return PathDefinitions.pathDataROnly() + firmapath + AbstractXMLParser.getLocalizedValue<ZenmeTra.XML.Common.NodeFile>(files, localecode).Src;
 		}
 
 		protected void parseVideo(XmlNode node)

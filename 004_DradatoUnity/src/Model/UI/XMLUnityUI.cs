@@ -13,8 +13,6 @@ using UnityEngine;
 using ZenmeTra;
 using ZenmeTra.Logging;
 using ZenmeTra.XML;
-using Dradato.Unity.Commons.Xml;
-using Dradato.Unity.Model.Text;
 using System.Xml;
 
 namespace Dradato.Unity.Model.UI {

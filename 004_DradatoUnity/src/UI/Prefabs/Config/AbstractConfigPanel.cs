@@ -1,7 +1,5 @@
 using UnityEngine;
 using ZenmeTra.Logging;
-using Dradato.Framework;
-using Dradato.Framework.Events;
 using ZenmeTra.XML.Common;
 using ZenmeTra.XML.Config;
 using UnityEngine.UI;

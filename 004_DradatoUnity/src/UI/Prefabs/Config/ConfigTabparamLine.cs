@@ -1,13 +1,9 @@
 using UnityEngine;
 
 using ZenmeTra.Logging;
-using Dradato.Framework;
-using Dradato.Framework.Events;
 using ZenmeTra.XML.Common;
 using ZenmeTra.XML.Config;
 using UnityEngine.UI;
-using ZenmeTra.Collections;
-using Dradato.Unity.UI.Prefabs.Fields;
 
 using System;
 namespace Dradato.Unity.UI.Prefabs.Config

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ZenmeTra.Logging;
-using Dradato.Framework;
-using Dradato.Framework.Events;
 using ZenmeTra.XML.Config;
 using UnityEngine.UI;
 using System;
@@ -114,7 +112,7 @@ namespace Dradato.Unity.UI.Prefabs.Config
 
         protected virtual void layoutTimeoutSettings()
         {
-            inputTimeout = ConfigCanvasController.Instance.createTextInput(XMLConfig.Instance.UserConfig.XmlNode.SelectSingleNode("/" + XMLConfig.ROOT_NODE + "/docConfig/timeouts").Attributes["idle"], XMLConfig.Instance.UserConfig.IdleTimeout.ToString(), transform, new Vector2(-200, 410), "Idle Timeout:");
+            inputTimeout = ConfigCanvasController.Instance.createTextInput(XMLConfig.Instance.UserConfig.XmlNode.SelectSingleNode("/" + ZenmeTra.XML.AbstractXMLParser.ROOT_NODE + "/docConfig/timeouts").Attributes["idle"], XMLConfig.Instance.UserConfig.IdleTimeout.ToString(), transform, new Vector2(-200, 410), "Idle Timeout:");
         }
         protected virtual void layoutCursorSettings()
         {
