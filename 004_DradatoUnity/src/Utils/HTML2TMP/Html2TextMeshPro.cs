@@ -65,8 +65,8 @@ namespace Dradato.Unity.Utils.HTML2TMP
 				htmlString = RemoveHtmlHeaderAndFooter(htmlString);
 			}
 
-			htmlString = ReplaceTags(htmlString);
-			htmlString = ReplaceSpecialChars(htmlString);
+			htmlString = ReplaceTags(htmlString, localeCode);
+			htmlString = ReplaceSpecialChars(htmlString, localeCode);
 			htmlString = CleanUpHtml(htmlString);
 
 			return htmlString;
@@ -210,15 +210,19 @@ namespace Dradato.Unity.Utils.HTML2TMP
 						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
 					break;
 				case TagReplacementMode.RemoveTagsAndContent:
+					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag + @"[\s\S]*?" + tag.htmlEndTag, "");
 					break;
 				case TagReplacementMode.RemoveLeadingBegin:
-					break;
+					tag.styleBeginTag = "";
+					goto default;
 				case TagReplacementMode.RemoveIncludingBegin:
-					break;
+					tag.styleBeginTag = tag.styleEndTag = "";
+					goto default;
 				case TagReplacementMode.RemoveTrailingEnd:
-					break;
 				case TagReplacementMode.RemoveIncludingEnd:
-					break;
+					tag.styleEndTag = "";
+					goto default;
 				default:
 					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
 						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
