@@ -5,6 +5,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -21,6 +23,8 @@ namespace UnityEngine
         internal virtual void SetName(string value) { objectName = value; }
 
         public int GetInstanceID() { return instanceId; }
+
+        public HideFlags hideFlags { get; set; }
 
         // A copy made by Instantiate gets its own identity.
         internal Object CopyWithNewIdentity()
@@ -137,10 +141,30 @@ namespace UnityEngine
             Engine.ChangeActivation(this, () => active = value);
         }
 
-        public T AddComponent<T>() where T : Component
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        // The components that the type's RequireComponent attributes name come first, when missing.
+        // Serialized fields (public or [SerializeField]) that hold events, lists or arrays get an
+        // empty one, as Unity's serializer gives them.
+        internal Component AddComponent(Type type)
         {
-            if (typeof(Transform).IsAssignableFrom(typeof(T))) return (T)(Component)rectTransform;
-            T component = (T)Activator.CreateInstance(typeof(T), true);
+            if (typeof(Transform).IsAssignableFrom(type)) return rectTransform;
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (!components.Exists(c => required.m_Type0.IsInstanceOfType(c))) AddComponent(required.m_Type0);
+            }
+            Component component = (Component)Activator.CreateInstance(type, true);
+            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+                    bool empty = typeof(UnityEventBase).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray
+                        || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>));
+                    if (!serialized || !empty || f.IsInitOnly || f.GetValue(component) != null) continue;
+                    f.SetValue(component, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+                }
+            }
             component.owner = this;
             components.Add(component);
             if (IsLive && component is MonoBehaviour mb) Engine.Activate(mb);
@@ -280,6 +304,9 @@ namespace UnityEngine
 
         public Quaternion rotation { get { return rot; } set { rot = value; } }
 
+        /// <summary>The same as rotation: the stand-in does not combine the parents' rotations.</summary>
+        public Quaternion localRotation { get { return rot; } set { rot = value; } }
+
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
         public int childCount { get { return children.Count; } }
@@ -365,11 +392,55 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// World positions are screen pixels (no canvas scaling). A rect spans its size around its
+    /// position as its pivot places it.
+    /// </summary>
+    public static class RectTransformUtility
+    {
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            Vector3 p = rect.position;
+            float left = p.x - rect.pivot.x * rect.sizeDelta.x, bottom = p.y - rect.pivot.y * rect.sizeDelta.y;
+            return screenPoint.x >= left && screenPoint.x <= left + rect.sizeDelta.x && screenPoint.y >= bottom && screenPoint.y <= bottom + rect.sizeDelta.y;
+        }
+
+        /// <summary>The box around the rects of the transform and its active children, relative to the transform.</summary>
+        public static Bounds CalculateRelativeRectTransformBounds(Transform trans)
+        {
+            float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
+            foreach (RectTransform rect in trans.GetComponentsInChildren<RectTransform>())
+            {
+                Vector3 p = rect.position - trans.position;
+                float left = p.x - rect.pivot.x * rect.sizeDelta.x, bottom = p.y - rect.pivot.y * rect.sizeDelta.y;
+                minX = Math.Min(minX, left);
+                minY = Math.Min(minY, bottom);
+                maxX = Math.Max(maxX, left + rect.sizeDelta.x);
+                maxY = Math.Max(maxY, bottom + rect.sizeDelta.y);
+            }
+            if (minX > maxX) return new Bounds();
+            return new Bounds { center = new Vector3((minX + maxX) / 2f, (minY + maxY) / 2f, 0f), size = new Vector3(maxX - minX, maxY - minY, 0f) };
+        }
+    }
+
+    /// <summary>Changing interactable sends OnCanvasGroupChanged to the UI behaviours of the object and its children.</summary>
     public sealed class CanvasGroup : Behaviour
     {
+        bool isInteractable = true;
+
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
+
+        public bool interactable
+        {
+            get { return isInteractable; }
+            set
+            {
+                if (isInteractable == value) return;
+                isInteractable = value;
+                foreach (EventSystems.UIBehaviour ui in GetComponentsInChildren<EventSystems.UIBehaviour>()) Engine.SendMessage(ui, "OnCanvasGroupChanged");
+            }
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]

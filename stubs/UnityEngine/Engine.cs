@@ -12,7 +12,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// The frame loop. Each frame: Time advances by Time.deltaTime; Start for every live, enabled
-    /// behaviour that has not started; FixedUpdate; Update; coroutines; LateUpdate; OnGUI; then the
+    /// behaviour that has not started; FixedUpdate; Update; the animators advance; coroutines;
+    /// LateUpdate; OnGUI (GUI keeps what it draws; Event.current is a Repaint after it); then the
     /// objects passed to Destroy are destroyed and a scene requested by SceneManager.LoadScene is
     /// loaded. Behaviours are visited in the creation order of their GameObjects, then in component
     /// order. Messages are found by name on the script classes (public or not) and called by
@@ -45,8 +46,9 @@ namespace UnityEngine
         /// <summary>
         /// Back to the start state: drops every object (scene, DontDestroyOnLoad and prefabs) without
         /// sending messages, clears coroutines, Resources registrations, the scene request and its
-        /// handlers, keys, quit flag and exceptions; time and frame count go to 0, Time.deltaTime to
-        /// 1/60 s, the screen to its default size and Application's paths to their defaults.
+        /// handlers, input, quit flag, exceptions, the selectables, the event system and what GUI
+        /// kept; time and frame count go to 0, Time.deltaTime to 1/60 s, the screen to its default
+        /// size and Application's settings to their defaults.
         /// </summary>
         public static void Reset()
         {
@@ -70,6 +72,11 @@ namespace UnityEngine
             Resources.Reset();
             Application.Reset();
             SceneManager.Reset();
+            UI.Selectable.allSelectables.Clear();
+            EventSystems.EventSystem.current = null;
+            GUI.BeginFrame();
+            GUI.color = Color.white;
+            Event.current = new Event();
         }
 
         /// <summary>
@@ -110,9 +117,19 @@ namespace UnityEngine
 
             SendToStarted("FixedUpdate");
             SendToStarted("Update");
+            foreach (GameObject go in gameObjects.ToArray())
+            {
+                if (!go.IsLive) continue;
+                foreach (Component c in go.components)
+                {
+                    if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
+                }
+            }
             StepCoroutines();
             SendToStarted("LateUpdate");
+            GUI.BeginFrame();
             SendToStarted("OnGUI");
+            Event.current = new Event();
 
             while (pendingDestroy.Count > 0)
             {
@@ -195,6 +212,11 @@ namespace UnityEngine
                 return;
             }
             if (result is IEnumerator routine) StartCoroutine(mb, routine);
+        }
+
+        internal static void SendMessage(MonoBehaviour mb, string message)
+        {
+            if (Runs(mb)) Send(mb, message);
         }
 
         static MethodInfo FindMessage(Type type, string message)
