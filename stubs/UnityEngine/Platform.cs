@@ -148,7 +148,8 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         WindowsPlayer = 2,
-        WindowsEditor = 7
+        WindowsEditor = 7,
+        LinuxPlayer = 13
     }
 
     public static class SystemInfo
@@ -159,10 +160,12 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>The player settings' values, set by the host (a Windows player is assumed).</summary>
+        /// <summary>The player settings' values, set by the host.</summary>
         public static string productName { get; set; } = "";
         public static string version { get; set; } = "";
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+
+        /// <summary>The player of the system the program runs on.</summary>
+        public static RuntimePlatform platform { get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer; } }
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
 
