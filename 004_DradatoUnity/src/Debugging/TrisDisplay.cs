@@ -83,7 +83,7 @@ namespace Dradato.Unity.Debugging
             //
             if( mf.sharedMesh.isReadable && mf.sharedMesh.triangles != null ) {
               vertCount += mf.sharedMesh.vertexCount;
-              trisCount += mf.sharedMesh.triangles.Length;
+              trisCount += mf.sharedMesh.triangles.Length / 3;
             }
           }
         }
