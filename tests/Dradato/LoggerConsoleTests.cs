@@ -117,7 +117,7 @@ namespace Tests.Dradato
                 ("fps", "Current FPS is: -1"),
                 ("fps 30", "Set Max FPS to: 30"),
                 ("fps fast", "wrong argument: fast"),
-                ("info", "<b>Check</b> v.2.1\nPlatform: WindowsPlayer\n"),
+                ("info", "<b>Check</b> v.2.1\nPlatform: LinuxPlayer\n"),
                 ("runinbg", "Run In Background is : <b>Off</b>"),
                 ("runinbg y", "<b>[WARNING]</b>: <color=#ffa500ff><b>WARNING: 'Run In Background' is now ON."),
                 ("runinbg n", "Set 'Run In Background' to: Off"),
