@@ -13,16 +13,18 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 
-    /// <summary>Keeps vertices, uv and triangles; the getters return copies, as Unity's do.</summary>
+    /// <summary>Keeps vertices, uv, colours and triangles; the getters return copies, as Unity's do.</summary>
     public sealed class Mesh : Object
     {
         Vector3[] vertexArray = new Vector3[0];
         Vector2[] uvArray = new Vector2[0];
+        Color32[] colorArray = new Color32[0];
         int[] triangleArray = new int[0];
 
         public Vector3[] vertices { get { return (Vector3[])vertexArray.Clone(); } set { vertexArray = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])uvArray.Clone(); } set { uvArray = (Vector2[])value.Clone(); } }
         public int[] triangles { get { return (int[])triangleArray.Clone(); } set { triangleArray = (int[])value.Clone(); } }
+        public Color32[] colors32 { get { return (Color32[])colorArray.Clone(); } set { colorArray = (Color32[])value.Clone(); } }
         public int vertexCount { get { return vertexArray.Length; } }
         public bool isReadable { get { return true; } }
 

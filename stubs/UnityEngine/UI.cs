@@ -7,16 +7,20 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>Collects vertices and triangles and fills a mesh with them.</summary>
+    /// <summary>Collects vertices (position, colour, uv) and triangles and fills a mesh with them.</summary>
     public class VertexHelper
     {
         readonly List<Vector3> positions = new List<Vector3>();
+        readonly List<Color32> colors = new List<Color32>();
         readonly List<Vector2> uvs = new List<Vector2>();
         readonly List<int> indices = new List<int>();
+
+        public int currentVertCount { get { return positions.Count; } }
 
         public void Clear()
         {
             positions.Clear();
+            colors.Clear();
             uvs.Clear();
             indices.Clear();
         }
@@ -24,6 +28,7 @@ namespace UnityEngine.UI
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             positions.Add(position);
+            colors.Add(color);
             uvs.Add(uv0);
         }
 
@@ -33,6 +38,7 @@ namespace UnityEngine.UI
         {
             mesh.vertices = positions.ToArray();
             mesh.uv = uvs.ToArray();
+            mesh.colors32 = colors.ToArray();
             mesh.triangles = indices.ToArray();
         }
     }

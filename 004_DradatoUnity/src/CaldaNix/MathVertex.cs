@@ -32,7 +32,7 @@ namespace Dradato.Unity.CaldaNix {
             float innerRadius = (radius - thickness);
 
             // Calculate rotation delta for the loop
-            float deltaRot = degrees / (segments-1);
+            float deltaRot = degrees / segments;
             Quaternion deltaAngle = Quaternion.Euler(0f, 0f, deltaRot);
             
             // generate vertices

@@ -127,7 +127,10 @@ namespace Dradato.Unity.DynamicShapes.Primitives
             var mesh = base.createMesh();
 
             // Create a mesh if available.
-            vertexHelper.FillMesh(mesh);
+            if (vertexHelper.currentVertCount > 0)
+            {
+                vertexHelper.FillMesh(mesh);
+            }
             canvasRenderer.SetMesh(mesh);
 
             return mesh;
