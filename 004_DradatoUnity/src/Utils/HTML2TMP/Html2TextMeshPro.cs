@@ -87,7 +87,7 @@ namespace Dradato.Unity.Utils.HTML2TMP
 			string productSubPath = Regex.Match(htmlString, @"<img .*?>").Value;
 			productSubPath = productSubPath.Replace(@"<img src=""./", "");
 			productSubPath = productSubPath.Replace(@""">", "");
-			productImagePath = Regex.Match(htmlPath, @".*\\").Value + productSubPath;
+			productImagePath = Regex.Match(htmlPath, @".*[\\/]").Value + productSubPath;
 
 			return htmlString;
 		}
