@@ -52,8 +52,9 @@ namespace Stubs
                 {
                     context = listener.GetContext();
                 }
-                catch (Exception) when (!listener.IsListening)
+                catch (Exception)
                 {
+                    // Stop() ends the wait (IsListening can still be true when this is thrown).
                     return;
                 }
                 try

@@ -82,8 +82,8 @@ namespace Dradato.Unity.UI.Prefabs
         private IndicatorState  nextIndicatorState;
 
         /// <summary>
-        /// Set in Awake and Start and cleared by OnGUI after one repaint, so colours and text are
-        /// not rewritten on every GUI event.
+        /// Set in Awake, Start and updateState and cleared by OnGUI after one repaint, so colours
+        /// and text are not rewritten on every GUI event.
         /// </summary>
         private bool needsUpdate;
 
@@ -93,6 +93,7 @@ namespace Dradato.Unity.UI.Prefabs
         {
             set
             {
+                nextIndicatorState = value;
             }
         }
 
@@ -210,6 +211,18 @@ namespace Dradato.Unity.UI.Prefabs
 
         private void updateState()
         {
+            // A shown Error keeps the next state waiting until showErrorTime has passed.
+            if (indicatorState == IndicatorState.Error && currentErrorTime < showErrorTime)
+            {
+                currentErrorTime += Time.deltaTime;
+                return;
+            }
+            if (nextIndicatorState != indicatorState)
+            {
+                indicatorState = nextIndicatorState;
+                currentErrorTime = 0f;
+                needsUpdate = true;
+            }
         }
     }
 }

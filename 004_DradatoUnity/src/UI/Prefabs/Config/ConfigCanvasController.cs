@@ -256,7 +256,7 @@ public class ConfigCanvasController : MonoBehaviour
     {
       return;
     }
-    if (index > tabCount)
+    if (index >= tabCount)
     {
       throw new IndexOutOfRangeException("changeTab index");
     }

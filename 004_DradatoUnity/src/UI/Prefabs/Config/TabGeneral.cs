@@ -122,7 +122,7 @@ namespace Dradato.Unity.UI.Prefabs.Config
         protected virtual void layoutDebugSettings()
         {
 
-            IEnumerable<ApplicationLogger.DebugLevel> values = Enum.GetValues(typeof(ApplicationLogger.DebugLevel)).Cast<ApplicationLogger.DebugLevel>();
+            IEnumerable<ApplicationLogger.DebugLevel> values = Enum.GetValues(typeof(ApplicationLogger.DebugLevel)).Cast<ApplicationLogger.DebugLevel>().Distinct();
             List<string> debugLevels = new List<string>();
             int i = 0;
             foreach (ApplicationLogger.DebugLevel v in values)
@@ -136,7 +136,30 @@ namespace Dradato.Unity.UI.Prefabs.Config
 
         public override void reset()
         {
-          
+            NodeConfig config = XMLConfig.Instance.UserConfig;
+            if (inputTimeout != null)
+            {
+                inputTimeout.text = config.IdleTimeout.ToString();
+            }
+            if (toggleCursor != null)
+            {
+                toggleCursor.isOn = config.Input.IsCursorVisible;
+            }
+            if (dropdownDebugLvl != null)
+            {
+                dropdownDebugLvl.value = dropdownDebugLvl.options.FindIndex(x => x.text.Equals(config.DebugLvl.ToString()));
+            }
+            if (languageToggles != null)
+            {
+                // Active languages are switched on first, so no step leaves every toggle off.
+                configLanguages = config.Languages.AllLanguages;
+                foreach (ConfigLanguage c in configLanguages.OrderBy(x => !x.IsActive))
+                {
+                    languageToggles.Find(x => x.transform.GetComponentInChildren<Text>().text.Equals(c.CustomDisplayName)).isOn = c.IsActive;
+                }
+                defaultLanguage = config.Languages.DefaultLanguage;
+                dropdownDefaultLanguage.value = activeLanguageNames.IndexOf(defaultLanguage.CustomDisplayName);
+            }
         }
 
         public override void save()
@@ -181,7 +204,8 @@ namespace Dradato.Unity.UI.Prefabs.Config
 
         public override void resetToSystemDefaults()
         {
-            
+            // The canvas has already put the system config into the user config.
+            reset();
         }
     }
 }

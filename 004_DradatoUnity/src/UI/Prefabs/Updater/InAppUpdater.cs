@@ -223,11 +223,11 @@ namespace Dradato.Unity.UI.Prefabs.Updater
         private IEnumerator checkForUpdateCoroutine(System.Action callBack = null)
         {
             saveVersion();
-            updateRequestUrl += "?appid=" + appId + "&version=" + currentVersion + "&langcode=" + languageCode + "&exporter=" + exporter;
+            string requestUrl = updateRequestUrl + "?appid=" + appId + "&version=" + currentVersion + "&langcode=" + languageCode + "&exporter=" + exporter;
 
-            ApplicationLogger.Instance.info("InAppUpdater - jsonURL: " + updateRequestUrl);
+            ApplicationLogger.Instance.info("InAppUpdater - jsonURL: " + requestUrl);
 
-            WWW www = new WWW(updateRequestUrl);
+            WWW www = new WWW(requestUrl);
             yield return www;
 
             if (www.error == null)
@@ -237,6 +237,7 @@ namespace Dradato.Unity.UI.Prefabs.Updater
             else
             {
                 ApplicationLogger.Instance.error("InAppUpdater - request error: " + www.error);
+                isError = true;
             }
 
             startButton.interactable = isUpdateAvailable;
@@ -652,21 +653,22 @@ namespace Dradato.Unity.UI.Prefabs.Updater
                 {
                     string tmpLastFolderName = oldDlifileList[i].path.Substring(GetRootFolder(oldDlifileList[i].path).Length + 1);
                     string tmpFilePath = tmpLastFolderName.Substring(GetRootFolder(tmpLastFolderName).Length + 1);
+                    string folder = GetRootFolder(tmpLastFolderName).Equals("xml") ? systemPath : appcmsPath;
 
                     ApplicationLogger.Instance.info("InAppUpdater - there are files in old dlindex which doesn't exist in new dlindex => remove those files. Files: " + tmpFilePath);
-                    if (IsWithinFolder(appcmsPath, appcmsPath + "/" + tmpFilePath))
+                    if (IsWithinFolder(folder, folder + "/" + tmpFilePath))
                     {
-                        File.Delete(appcmsPath + "/" + tmpFilePath);
-                        File.Delete(appcmsPath + "/" + tmpFilePath + ".meta");
+                        File.Delete(folder + "/" + tmpFilePath);
+                        File.Delete(folder + "/" + tmpFilePath + ".meta");
 
                         if (tmpFilePath.LastIndexOf('/') != -1)
                         {
                             string tmpReceiveFolderPath = tmpFilePath.Substring(0, tmpFilePath.LastIndexOf('/'));
 
-                            if (IsWithinFolder(appcmsPath, appcmsPath + "/" + tmpReceiveFolderPath + "/")
-                                && Directory.GetFiles(appcmsPath + "/" + tmpReceiveFolderPath + "/").Length < 1 && Directory.GetDirectories(appcmsPath + "/" + tmpReceiveFolderPath + "/").Length < 1)
+                            if (IsWithinFolder(folder, folder + "/" + tmpReceiveFolderPath + "/")
+                                && Directory.GetFiles(folder + "/" + tmpReceiveFolderPath + "/").Length < 1 && Directory.GetDirectories(folder + "/" + tmpReceiveFolderPath + "/").Length < 1)
                             {
-                                Directory.Delete(appcmsPath + "/" + tmpReceiveFolderPath + "/", true);
+                                Directory.Delete(folder + "/" + tmpReceiveFolderPath + "/", true);
                             }
                         }
                     }
@@ -705,10 +707,7 @@ namespace Dradato.Unity.UI.Prefabs.Updater
                 }
             }
 
-            if (downloadQueue.Count > 0)
-            {
-                downloadNextFile();
-            }
+            downloadNextFile();
         }
 
         private void saveVersion()
