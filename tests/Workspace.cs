@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using Xunit;
+using ZenmeTra.Logging;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -9,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// One working folder for the whole run (the parts read DATA/ relative to it); Reset lays the
-    /// shipped system files anew and removes what earlier tests wrote.
+    /// shipped system files anew, removes what earlier tests wrote and starts the logger anew.
     /// </summary>
     public static class Workspace
     {
@@ -17,6 +19,12 @@ namespace Tests
 
         public static void Reset()
         {
+            // As in a new process, the shared logger is made anew with its default prefixes and level.
+            const BindingFlags hidden = BindingFlags.Static | BindingFlags.NonPublic;
+            typeof(ApplicationLogger).GetField("instance", hidden).SetValue(null, null);
+            typeof(AbstractLogger).GetField("MESSAGE_PREFIX", hidden).SetValue(null, "QX");
+            typeof(AbstractLogger).GetField("FILENAME_PREFIX", hidden).SetValue(null, "App_");
+            ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentUICulture = new CultureInfo("en-GB");
             Directory.CreateDirectory(Root);

@@ -13,7 +13,7 @@ using ZenmeTra.Logging;
 
 namespace Tests.Dradato
 {
-    public class ButtonTests : IDisposable
+    public class ButtonTests
     {
         readonly GameObject canvas;
 
@@ -21,19 +21,6 @@ namespace Tests.Dradato
         {
             Engine.Reset();
             canvas = new GameObject("Canvas");
-        }
-
-        // Back to the plain logger that the other parts' tests expect (a UnityLogger renames it).
-        public void Dispose()
-        {
-            SetLoggerField("instance", null);
-            SetLoggerField("MESSAGE_PREFIX", "QX");
-            SetLoggerField("FILENAME_PREFIX", "App_");
-        }
-
-        static void SetLoggerField(string name, object value)
-        {
-            typeof(ApplicationLogger).GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).SetValue(null, value);
         }
 
         // A button as a scene holds it: its Image, the child that its class looks for, then the button.
@@ -131,7 +118,6 @@ namespace Tests.Dradato
         public void ButtonGroupSelectsByNameIndexAndButtonAsItsTypeAllows()
         {
             Workspace.Reset();
-            SetLoggerField("instance", null);
             LabeledButton a = Button<LabeledButton, Text>("A"), b = Button<LabeledButton, Text>("B"), c = Button<LabeledButton, Text>("C");
             ButtonGroup radio = new ButtonGroup(), radioOrNone = new ButtonGroup(ButtonGroup.GroupType.RadioOrNone);
             ButtonGroup checkbox = new ButtonGroup(ButtonGroup.GroupType.Checkbox);
@@ -167,7 +153,6 @@ namespace Tests.Dradato
         public void HandlersSelectOnInteractionAndTheLanguageReachesEveryLocalable()
         {
             Workspace.Reset();
-            SetLoggerField("instance", null);
             new GameObject("App").AddComponent<ApplicationController>();
             Localable[] texts = { new GameObject("Title").AddComponent<Localable>(), new GameObject("Body").AddComponent<Localable>() };
             ButtonGroup languages = new ButtonGroup();

@@ -15,7 +15,7 @@ using InGameConsole = Dradato.Unity.Debugging.Console.Console;
 namespace Tests.Dradato
 {
     /// <summary>The in-game console and the UnityLogger in a scene as the program holds them.</summary>
-    public class LoggerConsoleTests : IDisposable
+    public class LoggerConsoleTests
     {
         InGameConsole console;
 
@@ -23,7 +23,6 @@ namespace Tests.Dradato
         {
             Workspace.Reset();
             Engine.Reset();
-            Dispose();
             Application.productName = "Check";
             Application.version = "2.1";
             // Every object is in place before the canvas wakes them: the console first, then the
@@ -37,16 +36,6 @@ namespace Tests.Dradato
             child(canvas, "Application").AddComponent<ApplicationController>();
             canvas.SetActive(true);
             console.show();
-        }
-
-        // The logger is the program's one ApplicationLogger: the next test (or part) starts its own.
-        public void Dispose()
-        {
-            FieldInfo field(string name) => typeof(AbstractLogger).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
-            typeof(ApplicationLogger).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            field("MESSAGE_PREFIX").SetValue(null, "QX");
-            field("FILENAME_PREFIX").SetValue(null, "App_");
-            ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
         }
 
         static GameObject child(GameObject parent, string name)

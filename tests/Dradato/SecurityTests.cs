@@ -10,13 +10,8 @@ using ZenmeTra.Logging;
 
 namespace Tests.Dradato
 {
-    public class SecurityTests : System.IDisposable
+    public class SecurityTests
     {
-        // The UnityLogger the error paths create changes the shared logger and its prefixes: put them back afterwards.
-        private static readonly FieldInfo[] loggerFields = new[] { "instance", "MESSAGE_PREFIX", "FILENAME_PREFIX" }
-            .Select(name => typeof(ApplicationLogger).GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)).ToArray();
-        private readonly object[] savedLogger = loggerFields.Select(f => f.GetValue(null)).ToArray();
-
         private static readonly byte[] Key = Encoding.ASCII.GetBytes("0123456789abcdef");
         private static readonly byte[] Original = Encoding.UTF8.GetBytes("first line, scrambled\r\nsecond line\nthird\0\xff");
 
@@ -24,12 +19,6 @@ namespace Tests.Dradato
         {
             Engine.Reset();
             Workspace.Reset();
-            loggerFields[0].SetValue(null, null); // a plain ApplicationLogger would not cast to the UnityLogger
-        }
-
-        public void Dispose()
-        {
-            for (int i = 0; i < loggerFields.Length; i++) loggerFields[i].SetValue(null, savedLogger[i]);
         }
 
         private static string scrambled(string path, byte[] content)
