@@ -4,7 +4,8 @@
 // "Hallo" -> "ok", "get_is_calibrated" -> "true", "get_min_value" / "get_max_value" -> the range,
 // "start_polling" -> the reading every 20 ms until "stop_polling", anything else -> "error".
 // The reading moves back and forth between the range's ends, like an encoder turned to and fro.
-// Usage: SerialCommunicator [port]
+// Usage: SerialCommunicator [port [--no-encoder]]; with --no-encoder it stands for a utility that has
+// no encoder attached, so it is not ready and answers "Hallo" with "error".
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -19,10 +20,12 @@ static class Program
     const int MinValue = 0, MaxValue = 1000, CountsPerSecond = 250, PollMilliseconds = 20;
     static readonly string[] Commands = { "Hallo", "get_is_calibrated", "get_min_value", "get_max_value", "start_polling", "stop_polling" };
     static readonly Stopwatch turning = Stopwatch.StartNew();
+    static bool encoderAttached;
 
     static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 7077;
+        encoderAttached = args.Length < 2 || args[1] != "--no-encoder";
         TcpListener listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Console.WriteLine("SerialCommunicator listening on localhost:" + port);
@@ -84,7 +87,7 @@ static class Program
                     pending = pending.Substring(command.Length);
                     switch (command)
                     {
-                        case "Hallo": Send("ok"); break;
+                        case "Hallo": Send(encoderAttached ? "ok" : "error"); break;
                         case "get_is_calibrated": Send("true"); break;
                         case "get_min_value": Send(MinValue); break;
                         case "get_max_value": Send(MaxValue); break;

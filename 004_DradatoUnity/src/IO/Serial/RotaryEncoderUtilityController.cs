@@ -189,7 +189,7 @@ namespace Dradato.Unity.IO.Serial
                 }
                 LibTcpSocketFactory.startDrehgeberUtilityProcess();
                 LibTcpSocketFactory.initNewDrehgeberSocket();
-                this.currentConnectionState = ConnectionState.Ready;
+                this.currentConnectionState = LibTcpSocketFactory.DrehgeberConnector.isConnected() ? ConnectionState.Ready : ConnectionState.Error;
 
                 LibTcpSocketFactory.internalCalibarationAndStartup();
 

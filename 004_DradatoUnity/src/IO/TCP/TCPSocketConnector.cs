@@ -82,6 +82,7 @@ namespace Dradato.Unity.IO.TCP {
             catch (Exception ex)
             {
                 UnityLogger.Instance.error("Drehgeber Connector - ERROR HANDLER!");
+                this.serverError = true;
             }
         }
 
@@ -173,6 +174,7 @@ namespace Dradato.Unity.IO.TCP {
             }
             UnityLogger.Instance.info("Drehgeber Connector - stopPolling" + this.serverHostname); ;
             this.pollObject.shutdown();
+            this.pollThread.Join();
         }
 
         public bool isPolling()
@@ -236,7 +238,7 @@ namespace Dradato.Unity.IO.TCP {
                             System.StringSplitOptions.None
                         );
                         int numberOfLines = lines.Length;
-                        int lastNumberValue = int.Parse(lines.Max());
+                        int lastNumberValue = int.Parse(lines.Last(line => line.Length > 0));
 
 
                         this.connector.CurrentValue = lastNumberValue;
