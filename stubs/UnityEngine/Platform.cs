@@ -109,6 +109,9 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return mouseButtons.Contains(button); }
 
+        /// <summary>A key or a mouse button is held.</summary>
+        public static bool anyKey { get { return held.Count > 0 || mouseButtons.Count > 0; } }
+
         public static int touchCount { get { return touches.Length; } }
 
         public static Touch GetTouch(int index) { return touches[index]; }

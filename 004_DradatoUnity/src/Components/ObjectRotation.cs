@@ -70,11 +70,11 @@ namespace Dradato.Unity.Components {
 			#region Unity Lifecycle
 			protected void Awake(){
 				this.orbit = FindObjectOfType<ShowRoomOrbit>();
+				this.startRotation = this.gameObject.transform.rotation;
 			}
 			
 			
 			protected void Start(){
-				this.startRotation = this.gameObject.transform.rotation;
 				if (this.controlPanelTrigger == null) {
 					GameObject cont = GameObject.Find ("/CameraControlCanvas/ControlPanel");
 					if(cont!=null){

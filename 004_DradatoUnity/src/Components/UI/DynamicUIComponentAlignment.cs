@@ -44,7 +44,7 @@ namespace Dradato.Unity.Components.UI
 				} else if (alignAxis == AlignAxis.HorizontalLeft) {
 					pos.x = previousObject.localPosition.x - (sizes.size.x * (1.0f - rt.pivot.x) + lastObjSize.size.x * previousObject.pivot.x + additionalSpacing);
 				} else if (alignAxis == AlignAxis.HorizontalRight) {
-					pos.x = previousObject.localPosition.x + (sizes.size.x * (1.0f - rt.pivot.x) + lastObjSize.size.x * previousObject.pivot.x + additionalSpacing);
+					pos.x = previousObject.localPosition.x + (sizes.size.x * rt.pivot.x + lastObjSize.size.x * (1.0f - previousObject.pivot.x) + additionalSpacing);
 				}
 
 				// Set position of UI-Object
