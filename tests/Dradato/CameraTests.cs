@@ -8,6 +8,8 @@ using UnityEngine;
 using Xunit;
 using ZenmeTra.XML.Config;
 
+using static Tests.Dradato.SceneObjects;
+
 namespace Tests.Dradato
 {
     /// <summary>An idle screen as a scene holds it: on the idle timeout the orbit spins on its own.</summary>
@@ -31,13 +33,6 @@ namespace Tests.Dradato
             main = Child(rig, "Camera").AddComponent<Camera>();
             overlay = Child(rig, "OverlayCamera").AddComponent<Camera>();
             return rig.AddComponent<T>();
-        }
-
-        internal static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go;
         }
 
         static void Near(Vector3 expected, Vector3 actual)

@@ -57,9 +57,9 @@ namespace Tests.Dradato
         {
             Start();
             GameObject canvas = new GameObject("CameraControlCanvas");
-            EventTrigger panel = CameraTests.Child(canvas, "ControlPanel").AddComponent<EventTrigger>();
+            EventTrigger panel = SceneObjects.Child(canvas, "ControlPanel").AddComponent<EventTrigger>();
             GameObject rig = new GameObject("CameraRig");
-            CameraTests.Child(rig, "Camera").AddComponent<Camera>();
+            SceneObjects.Child(rig, "Camera").AddComponent<Camera>();
             ShowRoomOrbit orbit = rig.AddComponent<ShowRoomOrbit>();
             GameObject pump = new GameObject("Pump");
             pump.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
@@ -139,9 +139,9 @@ namespace Tests.Dradato
             Start();
             Material steel = new Material(null) { name = "steel" }, rubber = new Material(null) { name = "rubber" }, glass = new Material(null) { name = "glass" };
             GameObject pump = new GameObject("Pump");
-            MeshRenderer body = CameraTests.Child(pump, "Body").AddComponent<MeshRenderer>();
+            MeshRenderer body = SceneObjects.Child(pump, "Body").AddComponent<MeshRenderer>();
             body.materials = new[] { steel, rubber };
-            MeshRenderer lid = CameraTests.Child(pump, "Lid").AddComponent<MeshRenderer>();
+            MeshRenderer lid = SceneObjects.Child(pump, "Lid").AddComponent<MeshRenderer>();
             lid.materials = new[] { steel };
             MaterialSwitcher switcher = pump.AddComponent<MaterialSwitcher>();
             switcher.StartCoroutine(switcher.scanMaterials());

@@ -8,6 +8,8 @@ using Xunit;
 using ZenmeTra.Logging;
 using ZenmeTra.XML.Config;
 
+using static Tests.Dradato.SceneObjects;
+
 namespace Tests.Dradato
 {
     public class ConfigCanvasTests : IDisposable
@@ -30,14 +32,6 @@ namespace Tests.Dradato
         public void Dispose()
         {
             if (XMLConfig.IsAvailable) XMLConfig.Instance.cleanUp();
-            ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent.transform);
-            return go.AddComponent<T>();
         }
 
         /// <summary>The canvas's prefab layouts: a label Text at child 0 and the control at child 1, or a Toggle at child 0 with its label at the Toggle's child 1.</summary>

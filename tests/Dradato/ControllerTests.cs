@@ -19,10 +19,10 @@ namespace Tests.Dradato
             if (XMLConfig.IsAvailable) XMLConfig.Instance.cleanUp();
             if (config) Assert.Equal(1.25f, XMLConfig.Instance.Input.ZoomSpeedMultiplier);
             GameObject rig = new GameObject("CameraRig");
-            CameraTests.Child(rig, "Camera").AddComponent<Camera>();
+            SceneObjects.Child(rig, "Camera").AddComponent<Camera>();
             orbit = rig.AddComponent<ShowRoomOrbit>();
             GameObject asset = new GameObject("Pump");
-            CameraTests.Child(asset, "CAM_Curve");
+            SceneObjects.Child(asset, "CAM_Curve");
             asset.AddComponent<Animator>();
             T controller = asset.AddComponent<T>();
             controller.SceneCameraBehaviour = orbit;

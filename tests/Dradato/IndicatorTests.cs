@@ -6,6 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Tests.Dradato.SceneObjects;
+
 namespace Tests.Dradato
 {
     public class IndicatorTests
@@ -13,13 +15,6 @@ namespace Tests.Dradato
         public IndicatorTests()
         {
             Engine.Reset();
-        }
-
-        static T Add<T>(GameObject parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go.AddComponent<T>();
         }
 
         [Fact]

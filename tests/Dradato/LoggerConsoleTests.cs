@@ -12,6 +12,8 @@ using Xunit;
 using ZenmeTra.Logging;
 using InGameConsole = Dradato.Unity.Debugging.Console.Console;
 
+using static Tests.Dradato.SceneObjects;
+
 namespace Tests.Dradato
 {
     /// <summary>The in-game console and the UnityLogger in a scene as the program holds them.</summary>
@@ -29,20 +31,13 @@ namespace Tests.Dradato
             // application object, whose controller starts the UnityLogger.
             GameObject canvas = new GameObject("Canvas");
             canvas.SetActive(false);
-            console = child(canvas, InGameConsole.GAME_OBJECT_NAME).AddComponent<InGameConsole>();
-            console.headlineComponent = child(console.gameObject, "Headline").AddComponent<Text>();
-            console.outputComponent = child(console.gameObject, "Output").AddComponent<Text>();
-            console.inputComponent = child(console.gameObject, "Input").AddComponent<InputField>();
-            child(canvas, "Application").AddComponent<ApplicationController>();
+            console = Child(canvas, InGameConsole.GAME_OBJECT_NAME).AddComponent<InGameConsole>();
+            console.headlineComponent = Child(console.gameObject, "Headline").AddComponent<Text>();
+            console.outputComponent = Child(console.gameObject, "Output").AddComponent<Text>();
+            console.inputComponent = Child(console.gameObject, "Input").AddComponent<InputField>();
+            Child(canvas, "Application").AddComponent<ApplicationController>();
             canvas.SetActive(true);
             console.show();
-        }
-
-        static GameObject child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go;
         }
 
         // Releases a key as Unity's GUI event reports it, then runs the frames that act on it.

@@ -65,9 +65,7 @@ namespace Tests.Dradato
 
         T Child<T>(GameObject parent, string name, string field = null) where T : Component
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            T component = go.AddComponent<T>();
+            T component = SceneObjects.Add<T>(parent, name);
             if (field != null) typeof(InAppUpdater).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(updater, component);
             return component;
         }
