@@ -75,14 +75,18 @@ namespace UnityEngine
         public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
-    /// <summary>Keeps the mesh and material it is given.</summary>
+    /// <summary>Keeps a copy of the mesh and the material it is given.</summary>
     public sealed class CanvasRenderer : Component
     {
         public Mesh Mesh { get; private set; }
         public Material Material { get; private set; }
 
         public void Clear() { Mesh = null; }
-        public void SetMesh(Mesh mesh) { Mesh = mesh; }
+        /// <summary>Keeps a copy of the mesh, as Unity does: a later change to the mesh shows only after another SetMesh.</summary>
+        public void SetMesh(Mesh mesh)
+        {
+            Mesh = mesh == null ? null : new Mesh { vertices = mesh.vertices, uv = mesh.uv, colors32 = mesh.colors32, triangles = mesh.triangles };
+        }
         public void SetMaterial(Material material, Texture texture) { Material = material; }
     }
 

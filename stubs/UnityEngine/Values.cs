@@ -174,6 +174,9 @@ namespace UnityEngine
                 a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
         }
 
+        /// <summary>Turns by b, then by a.</summary>
+        public static Quaternion operator *(Quaternion a, Quaternion b) { return Multiply(a, b); }
+
         /// <summary>Rotates the vector.</summary>
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {

@@ -127,6 +127,24 @@ namespace Tests.Dradato
         }
 
         [Fact]
+        public void OrbitAndPanoramaTurnTheViewByTheirRotationOffsets()
+        {
+            ShowRoomOrbit orbit = Rig<ShowRoomOrbit>(out Camera main, out _);
+            orbit.changeCamera(Node("<camera type='Orbit' distance='5' angle='0' minAngle='-20' maxAngle='20' offset='15'/>"), immediateChange: true);
+            Engine.RunFrames(1);
+            Near(Quaternion.LookRotation(-main.transform.position) * (Quaternion.Euler(0f, 15f, 0f) * Vector3.forward), main.transform.rotation * Vector3.forward);
+
+            ShowRoomPanorama panorama = Rig<ShowRoomPanorama>(out main, out _);
+            panorama.changeCamera(Node("<camera type='Panorama' angle='5' minAngle='-10' maxAngle='10' offset='20'>"
+                + "<transform><position x='0' y='0' z='0'/><rotation x='0' y='30' z='0'/></transform></camera>"), immediateChange: true);
+            Engine.RunFrames(1);
+            Near(Quaternion.Euler(5f, 30f, 0f) * (Quaternion.Euler(0f, 20f, 0f) * Vector3.forward), main.transform.rotation * Vector3.forward);
+            panorama.changeCamera(5f, 30f, Vector3.zero, 20f, 10f, -10f, 10f, 0f, 0f, true);
+            Engine.RunFrames(1);
+            Near(Quaternion.Euler(5f, 30f, 0f) * (Quaternion.Euler(10f, 20f, 0f) * Vector3.forward), main.transform.rotation * Vector3.forward);
+        }
+
+        [Fact]
         public void TimeoutControllerTellsTheIdleAndTeaserTimeoutsAndInputStopsThem()
         {
             ShowRoomOrbit orbit = Rig<ShowRoomOrbit>(out _, out _);

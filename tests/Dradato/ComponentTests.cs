@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Xml;
 using Dradato.Unity.Components;
@@ -88,13 +89,22 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void ParametrizeSetsEveryKindOfFieldFromTheComponentNode()
+        public void ParametrizeSetsEveryKindOfFieldFromTheComponentNodeUnderAGermanSystem()
         {
             Start();
             ParametrizedPart part = new GameObject("Part").AddComponent<ParametrizedPart>();
-            part.parametrize(Component("<param name='flag' value='true' type='bool'/><param name='count' value='3' type='int'/><param name='speed' value='1.5' type='float'/>"
-                + "<param name='factor' value='0.25' type='double'/><param name='size' value='2,4.5' type='Vector2'/>"
-                + "<param name='nodeCamera' value='' type='xmlNode'><camera type='Fixed' distance='6'/></param>"));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                part.parametrize(Component("<param name='flag' value='true' type='bool'/><param name='count' value='3' type='int'/><param name='speed' value='1.5' type='float'/>"
+                    + "<param name='factor' value='0.25' type='double'/><param name='size' value='2,4.5' type='Vector2'/>"
+                    + "<param name='nodeCamera' value='' type='xmlNode'><camera type='Fixed' distance='6'/></param>"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             Assert.Equal(new object[] { true, 3, 1.5f, 0.25, new Vector2(2f, 4.5f) },
                 new[] { part.getParamValue("flag"), part.getParamValue("count"), part.getParamValue("speed"), part.getParamValue("factor"), part.getParamValue("size") });
             NodeCamera camera = (NodeCamera)part.getParamValue("nodeCamera");

@@ -137,6 +137,24 @@ namespace Tests.Dradato
             Assert.True(general.gameObject.activeSelf);
         }
 
+        [Fact]
+        public void TheDefaultLanguageIsTheOneShownAndSubmitAndResetsWorkFromAnotherTab()
+        {
+            Build();
+            toggles[3].isOn = true;
+            toggles[1].isOn = false;
+            Assert.Equal("Français", Shown(dropdowns[0]));
+            canvas.tabButtons[1].onClick.Invoke();
+            canvas.submitBtn.onClick.Invoke();
+            Assert.Contains("defaultLanguage=\"fr_FR\"", File.ReadAllText(USER));
+            Assert.Contains("code=\"de_DE\" isActive=\"false\"", File.ReadAllText(USER));
+            canvas.resetBtn.onClick.Invoke();
+            Assert.False(toggles[1].isOn);
+            canvas.resetSystemBtn.onClick.Invoke();
+            Assert.Equal(new[] { true, true, true, false }, toggles.Select(t => t.isOn));
+            Assert.Equal("English", Shown(dropdowns[0]));
+        }
+
         static ConfigTabParamLine Line(ConfigIODevice device, string name)
         {
             GameObject root = new GameObject(name);

@@ -75,6 +75,13 @@ namespace Tests.Dradato
             UnityLogger.Instance.info("dropped");
             Assert.EndsWith("<color=#ffa500ff><b>[WARNING]</b>: kept</color>\n", console.outputComponent.text);
             Assert.Matches(@"^\[TELTELIO\] \[WARNING\] - \[[-\d :]+\]: kept$", lastFileLine());
+            ApplicationLogger.setCurrentDebugLevel("notice");
+            UnityLogger.Instance.debug("chatter");
+            UnityLogger.Instance.warning("noticed");
+            Assert.EndsWith(": noticed", lastFileLine());
+            ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
+            UnityLogger.Instance.log(ApplicationLogger.DebugLevel.Normal, "encoder set up");
+            Assert.EndsWith(": encoder set up", lastFileLine());
 
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Off;
             UnityLogger.Instance.log(ApplicationLogger.DebugLevel.CRIT, "off");
@@ -85,6 +92,7 @@ namespace Tests.Dradato
             UnityLogger.Instance.log(ApplicationLogger.DebugLevel.CMD, "command");
             Assert.EndsWith(": critical", lastFileLine());
             Assert.DoesNotContain("off", console.outputComponent.text);
+            Assert.DoesNotContain("chatter", console.outputComponent.text);
             Assert.DoesNotContain("command", console.outputComponent.text);
         }
 

@@ -106,14 +106,16 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void ASecondStaticUIShapeKeepsTheSharedMesh()
+        public void ASecondStaticUIShapeKeepsTheSharedMeshAndEachItsColour()
         {
-            RectangleShapeUI first = Shape<RectangleShapeUI>(), second = Shape<RectangleShapeUI>();
+            RectangleShapeUI first = Shape<RectangleShapeUI>(setup: s => s.color = Color.red), second = Shape<RectangleShapeUI>(setup: s => s.color = new Color(0f, 0f, 1f, 1f));
             Engine.RunFrames(1);
 
-            Assert.Same(CanvasMesh(first), CanvasMesh(second));
+            Assert.Equal(CanvasMesh(first).vertices, CanvasMesh(second).vertices);
             Assert.Equal(MathVertex.rectangle(100, 100), CanvasMesh(second).vertices);
             Assert.Equal(6, CanvasMesh(second).triangles.Length);
+            Assert.All(CanvasMesh(first).colors32, c => Assert.Equal((255, 0), (c.r, c.b)));
+            Assert.All(CanvasMesh(second).colors32, c => Assert.Equal((0, 255), (c.r, c.b)));
             Assert.Empty(Engine.Exceptions);
         }
 

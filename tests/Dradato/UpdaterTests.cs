@@ -43,7 +43,7 @@ namespace Tests.Dradato
             {
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }
-            foreach (string file in new[] { "downloadIndex.xml", "update.xml", "gone.xml" }) File.Delete("DATA/system/" + file);
+            foreach (string file in new[] { "downloadIndex.xml", "update.xml", "gone.xml", "e.xml" }) File.Delete("DATA/system/" + file);
         }
 
         static int FreePort()
@@ -152,6 +152,16 @@ namespace Tests.Dradato
             Check();
             Assert.Equal("Content is up to date (version 1.0.0).", updater.UpdateAvailableText);
             Assert.False(start.interactable);
+
+            Content("1.1.0", "app/lib/pics/c.png", "app/lib/pics/d.png", "app/xml/e.xml");
+            Check();
+            updater.startUpdate();
+            Engine.RunFrames(1);
+            Assert.NotEqual("100%", total.text);
+            Assert.True(bar.rectTransform.sizeDelta.x < 200f);
+            RunUntil(() => finished == 2);
+            Engine.RunFrames(1);
+            Assert.Equal("100%", total.text);
             canvas.toggle();
             Assert.False(canvas.gameObject.activeSelf || updater.enabled);
         }

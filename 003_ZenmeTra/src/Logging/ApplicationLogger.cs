@@ -29,19 +29,21 @@ namespace ZenmeTra.Logging
 			EditorWarning,
 			EditorError,
 			// The names that the Unity library logs with: its levels that have a counterpart here
-			// point at it; critical and alert pass every threshold but Off; NOTICE and Normal come
-			// after the existing levels, whose numbers config files store; CMD stays above them all.
+			// point at it; critical and alert pass every threshold but Off; NOTICE, between warning
+			// and info, is Warning (a notice threshold drops info, debug and verbose messages) and
+			// Normal, an ordinary message, is Info, for config files store the existing numbers;
+			// CMD stays above them all. Their place here keeps the names that ToString prints.
 			NONE = Off,
 			FATAL = FatalError,
 			ERROR = Error,
 			WARNING = Warning,
+			NOTICE = Warning,
+			Normal = Info,
 			INFO = Info,
 			DEBUG = Debug,
 			ALL = All,
 			CRIT = -1,
 			ALERT = -2,
-			NOTICE = 11,
-			Normal = 12,
 			CMD = 13
 		};
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using ZenmeTra.XML.Common;
@@ -42,13 +43,13 @@ namespace Dradato.Unity.Components {
 				} else if (allowedParam.type.Equals("Vector2")) {
 					targetType = typeof(Vector2);
 					String[] json = currentParamValueTypePair.value.Split(',');
-					val = new Vector2(float.Parse(json[0]), float.Parse(json[1]));
+					val = new Vector2(float.Parse(json[0], CultureInfo.InvariantCulture), float.Parse(json[1], CultureInfo.InvariantCulture));
 				} else if (allowedParam.type.Equals("xmlNode") && allowedParam.name.Equals("nodeCamera")){
 					targetType = fieldInfo.FieldType;
 					val = new NodeCamera(currentParamValueTypePair.innerNode);
 				}
 				
-				this.fieldInfo.SetValue(this, Convert.ChangeType(val,targetType));
+				this.fieldInfo.SetValue(this, Convert.ChangeType(val,targetType, CultureInfo.InvariantCulture));
 			}
 		}
 

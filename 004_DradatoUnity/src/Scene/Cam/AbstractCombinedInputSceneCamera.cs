@@ -65,6 +65,14 @@ namespace Dradato.Unity.Scene.Cam
 				inputdeltaY = Input.GetAxis("Mouse Y") * dragSpeedMouse;
 			}
 		}
+		/// <summary>
+		/// after the subclass has aimed the camera: turns the view by the horizontal offset about the camera's up axis
+		/// and by the vertical offset about its right axis
+		/// </summary>
+		protected virtual void LateUpdate()
+		{
+			theCamera.transform.rotation *= Quaternion.Euler(verticalRotationOffset, horiztontalRotationOffset, 0);
+		}
 		public virtual void pointerDown()
 		{
 			dragging = interactable;

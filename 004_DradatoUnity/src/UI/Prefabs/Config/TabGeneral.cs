@@ -104,10 +104,11 @@ namespace Dradato.Unity.UI.Prefabs.Config
             dropdownDefaultLanguage.options.Clear(); 
             foreach (Toggle t in activeToggles)
             {
-                activeLanguageNames.Add(t.transform.GetComponentInChildren<Text>().text);
+                activeLanguageNames.Add(t.transform.GetComponentInChildren<Text>(true).text);
             }
             dropdownDefaultLanguage.AddOptions(activeLanguageNames);
             if (dropdownDefaultLanguage.value >= dropdownDefaultLanguage.options.Count) dropdownDefaultLanguage.value = 0;
+            updateDefaultLanguage();
         }
 
         protected virtual void layoutTimeoutSettings()
@@ -155,7 +156,7 @@ namespace Dradato.Unity.UI.Prefabs.Config
                 configLanguages = config.Languages.AllLanguages;
                 foreach (ConfigLanguage c in configLanguages.OrderBy(x => !x.IsActive))
                 {
-                    languageToggles.Find(x => x.transform.GetComponentInChildren<Text>().text.Equals(c.CustomDisplayName)).isOn = c.IsActive;
+                    languageToggles.Find(x => x.transform.GetComponentInChildren<Text>(true).text.Equals(c.CustomDisplayName)).isOn = c.IsActive;
                 }
                 defaultLanguage = config.Languages.DefaultLanguage;
                 dropdownDefaultLanguage.value = activeLanguageNames.IndexOf(defaultLanguage.CustomDisplayName);
@@ -189,7 +190,7 @@ namespace Dradato.Unity.UI.Prefabs.Config
             {
                 foreach (ConfigLanguage c in XMLConfig.Instance.UserConfig.Languages.AllLanguages)
                 {       
-                    Toggle t = languageToggles.Find(x => x.transform.GetComponentInChildren<Text>().text.Equals(c.CustomDisplayName));
+                    Toggle t = languageToggles.Find(x => x.transform.GetComponentInChildren<Text>(true).text.Equals(c.CustomDisplayName));
                     c.IsActive = t.isOn;
                 }
             }

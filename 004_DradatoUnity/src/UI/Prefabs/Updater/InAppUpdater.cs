@@ -266,6 +266,8 @@ namespace Dradato.Unity.UI.Prefabs.Updater
                 deleteButton.interactable = false;
                 isUpdateFinished = false;
                 isUpdating = true;
+                downloadCounter = 0;
+                currentFilePercentage = 0;
 
                 ServicePointManager.ServerCertificateValidationCallback += RemoteCertificateValidationCallback;
 
