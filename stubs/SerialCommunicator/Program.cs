@@ -1,9 +1,8 @@
 // Stand-in for the rotary-encoder utility (SerialCommunicator.exe) that reads the encoder and serves
 // it on TCP localhost:7077 to TCPSocketConnector. Commands come as bare ASCII words with no end mark
 // (whitespace between them is skipped); every answer is one line ending in Environment.NewLine:
-// "Hallo" -> "ok", "get_is_calibrated" -> "true", "get_min_value" / "get_max_value" -> the range,
-// "start_polling" -> the reading every 20 ms until "stop_polling", anything else -> "error".
-// The reading moves back and forth between the range's ends, like an encoder turned to and fro.
+// "Hallo" -> "ok", "start_polling" -> the reading every 20 ms until "stop_polling", anything else ->
+// "error". The reading moves back and forth between 0 and 1000, like an encoder turned to and fro.
 // Usage: SerialCommunicator [port [--no-encoder]]; with --no-encoder it stands for a utility that has
 // no encoder attached, so it is not ready and answers "Hallo" with "error".
 using System;
@@ -18,7 +17,7 @@ using System.Threading.Tasks;
 static class Program
 {
     const int MinValue = 0, MaxValue = 1000, CountsPerSecond = 250, PollMilliseconds = 20;
-    static readonly string[] Commands = { "Hallo", "get_is_calibrated", "get_min_value", "get_max_value", "start_polling", "stop_polling" };
+    static readonly string[] Commands = { "Hallo", "start_polling", "stop_polling" };
     static readonly Stopwatch turning = Stopwatch.StartNew();
     static bool encoderAttached;
 
@@ -88,9 +87,6 @@ static class Program
                     switch (command)
                     {
                         case "Hallo": Send(encoderAttached ? "ok" : "error"); break;
-                        case "get_is_calibrated": Send("true"); break;
-                        case "get_min_value": Send(MinValue); break;
-                        case "get_max_value": Send(MaxValue); break;
                         case "start_polling": polling = true; break;
                         case "stop_polling": polling = false; break;
                     }

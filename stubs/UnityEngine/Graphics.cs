@@ -28,10 +28,7 @@ namespace UnityEngine
         public int vertexCount { get { return vertexArray.Length; } }
         public bool isReadable { get { return true; } }
 
-        /// <summary>True once MarkDynamic was called.</summary>
-        public bool IsDynamic { get; private set; }
-
-        public void MarkDynamic() { IsDynamic = true; }
+        public void MarkDynamic() { }
         public void RecalculateBounds() { }
         public void RecalculateNormals() { }
     }
@@ -75,19 +72,19 @@ namespace UnityEngine
         public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
-    /// <summary>Keeps a copy of the mesh and the material it is given.</summary>
+    /// <summary>Keeps a copy of the mesh it is given.</summary>
     public sealed class CanvasRenderer : Component
     {
         public Mesh Mesh { get; private set; }
-        public Material Material { get; private set; }
 
         public void Clear() { Mesh = null; }
+
         /// <summary>Keeps a copy of the mesh, as Unity does: a later change to the mesh shows only after another SetMesh.</summary>
         public void SetMesh(Mesh mesh)
         {
             Mesh = mesh == null ? null : new Mesh { vertices = mesh.vertices, uv = mesh.uv, colors32 = mesh.colors32, triangles = mesh.triangles };
         }
-        public void SetMaterial(Material material, Texture texture) { Material = material; }
+        public void SetMaterial(Material material, Texture texture) { }
     }
 
     public sealed class Camera : Behaviour

@@ -74,17 +74,14 @@ namespace UnityEngine
         static HashSet<KeyCode> queued = new HashSet<KeyCode>();
         static HashSet<KeyCode> held = new HashSet<KeyCode>();
         static HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         /// <summary>
-        /// Presses a key for the next frame: during that frame GetKey and GetKeyDown are true; in
-        /// the frame after it GetKeyUp is true (unless it was pressed again).
+        /// Presses a key for the next frame: during that frame GetKey and GetKeyDown are true.
         /// </summary>
         public static void PressKey(KeyCode key) { queued.Add(key); }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         /// <summary>Mouse position in pixels, set by the host.</summary>
         public static Vector3 mousePosition { get; set; }
@@ -123,8 +120,6 @@ namespace UnityEngine
             queued = new HashSet<KeyCode>();
             down = new HashSet<KeyCode>(held);
             down.ExceptWith(previous);
-            up = new HashSet<KeyCode>(previous);
-            up.ExceptWith(held);
         }
 
         internal static void Reset()
@@ -132,7 +127,6 @@ namespace UnityEngine
             queued.Clear();
             held.Clear();
             down.Clear();
-            up.Clear();
             mousePosition = new Vector3(0f, 0f, 0f);
             axes.Clear();
             mouseButtons.Clear();

@@ -191,10 +191,7 @@ namespace UnityEngine.UI
         public Text textComponent { get; set; }
         public CharacterValidation characterValidation { get; set; }
 
-        /// <summary>True once ActivateInputField was called (the field takes the keyboard).</summary>
-        public bool IsActivated { get; private set; }
-
-        public void ActivateInputField() { IsActivated = true; }
+        public void ActivateInputField() { }
     }
 
     /// <summary>Setting value to a new index (kept within the options) raises onValueChanged.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Dradato.Unity.IO.Serial;
 using Dradato.Unity.UI.Prefabs.Config;
 using UnityEngine;
 using UnityEngine.UI;
@@ -171,30 +172,32 @@ namespace Tests.Dradato
         [Fact]
         public void ParamLineShowsAParameterByTypeAndSavesAndResetsIt()
         {
-            string steps = "<param name=\"steps\" value=\"360\" />";
-            Workspace.Write(USER, File.ReadAllText("DATA/system/config.xml").Replace(steps, steps + "<param name=\"reverse\" value=\"false\" type=\"bool\" />"));
             ConfigIODevice device = XMLConfig.Instance.UserConfig.IODevices[0];
-            ConfigTabParamLine number = Line(device, "baudRate"), flag = Line(device, "reverse");
+            ConfigTabParamLine number = Line(device, "valueRight"), flag = Line(device, "switchSides");
             InputField input = number.GetComponentInChildren<InputField>();
-            Assert.Equal("baudRate :", number.GetComponentInChildren<Text>().text);
-            Assert.Equal(("9600", InputField.CharacterValidation.Integer), (input.text, input.characterValidation));
+            Assert.Equal("valueRight :", number.GetComponentInChildren<Text>().text);
+            Assert.Equal(("1000", InputField.CharacterValidation.Decimal), (input.text, input.characterValidation));
             Assert.False(number.GetComponentsInChildren<Toggle>().Any() || number.Button.gameObject.activeSelf);
             Assert.False(flag.GetComponentInChildren<Toggle>().isOn || flag.GetComponentsInChildren<InputField>().Any());
 
-            number.updateValue(19200);
+            number.updateValue(1020);
             Assert.True(number.IsDirty);
-            Assert.Equal("<b>* </b>baudRate :", number.GetComponentInChildren<Text>().text);
+            Assert.Equal("<b>* </b>valueRight :", number.GetComponentInChildren<Text>().text);
             number.save();
             flag.updateValue(true);
             flag.save();
             Assert.False(number.IsDirty);
-            Assert.Equal("19200", device.XmlNode.SelectSingleNode("param[@name='baudRate']").Attributes["value"].Value);
-            Assert.True(bool.Parse(device.Params["reverse"].value));
+            Assert.Equal("1020", device.XmlNode.SelectSingleNode("param[@name='valueRight']").Attributes["value"].Value);
+            Assert.True(bool.Parse(device.Params["switchSides"].value));
+
+            PepperlFuchsRotaryEncoder encoder = new GameObject(device.GameObjectName).AddComponent<PepperlFuchsRotaryEncoder>();
+            encoder.parametrize(device);
+            Assert.Equal((true, 0.0, 1020.0, true), (encoder.isCalibrated, encoder.valueLeft, encoder.valueRight, encoder.switchSides));
 
             number.updateValue(1);
             number.reset();
-            Assert.Equal("19200", input.text);
-            Assert.Equal("baudRate :", number.GetComponentInChildren<Text>().text);
+            Assert.Equal("1020", input.text);
+            Assert.Equal("valueRight :", number.GetComponentInChildren<Text>().text);
         }
     }
 }

@@ -261,7 +261,7 @@ namespace Tests.Eco
             string bin = Path.Combine(Workspace.Root, "bin");
             string opened = Path.Combine(Workspace.Root, "opened.txt");
             File.Delete(opened);
-            Workspace.Write("bin/explorer.exe", "#!/bin/sh\nprintf '%s' \"$1\" > " + opened + "\n");
+            Workspace.Write("bin/explorer.exe", "#!/bin/sh\nprintf '%s' \"$1\" > " + opened + ".tmp && mv " + opened + ".tmp " + opened + "\n");
             File.SetUnixFileMode("bin/explorer.exe", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);

@@ -21,8 +21,7 @@ namespace Tests.ZenmeTra
 
         private static string lastLine()
         {
-            string file = Directory.GetFiles("DATA/logs").OrderBy(f => File.GetLastWriteTimeUtc(f)).Last();
-            return File.ReadAllLines(file).Last();
+            return File.ReadAllLines(Directory.GetFiles("DATA/logs", "App_*.log").Single()).Last();
         }
 
         [Fact]

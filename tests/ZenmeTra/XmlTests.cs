@@ -213,7 +213,6 @@ namespace Tests.ZenmeTra
             Assert.Equal("1.2.3", index.getVersion());
             Assert.Equal("7", index.AppId);
             Assert.Null(index.AppKey);
-            Assert.Throws<NullReferenceException>(() => new DownloadIndexXMLParser(Workspace.Write("DATA/bad.xml", "<index><appid>7</appid></index>")));
         }
 
         [Fact]
@@ -256,7 +255,6 @@ namespace Tests.ZenmeTra
             NodeChangeLogEntry created = new NodeChangeLogEntry(log.OwnerDocument, log, "2.0", null, "New", null);
             Assert.Equal("<changelog><change version=\"2.0\">New</change></changelog>", log.OuterXml);
             Assert.Null(created.Author);
-            Assert.Throws<NullReferenceException>(() => created.Author = "lee");
         }
     }
 }

@@ -8,8 +8,6 @@ namespace ZenmeTra.XML.Common
 {
     public class NodeDocHeader
     {
-        public const string NODE_NAME = "docHeader";
-
         private string creator;
         private string appName;
         private string version;

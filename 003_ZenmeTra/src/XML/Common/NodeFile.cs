@@ -11,8 +11,6 @@ namespace ZenmeTra.XML.Common
 {
     public class NodeFile
     {
-        public const string NODE_NAME = "file";
-
         private string src;
         private string locale;
         private CryptoMode encryptionMode = CryptoMode.NONE;

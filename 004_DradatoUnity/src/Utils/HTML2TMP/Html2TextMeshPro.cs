@@ -214,15 +214,29 @@ namespace Dradato.Unity.Utils.HTML2TMP
 						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag + @"[\s\S]*?" + tag.htmlEndTag, "");
 					break;
 				case TagReplacementMode.RemoveLeadingBegin:
-					tag.styleBeginTag = "";
-					goto default;
+					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, "");
+					if (!string.IsNullOrEmpty(tag.htmlEndTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, tag.styleEndTag);
+					break;
 				case TagReplacementMode.RemoveIncludingBegin:
-					tag.styleBeginTag = tag.styleEndTag = "";
-					goto default;
+					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, "");
+					if (!string.IsNullOrEmpty(tag.htmlEndTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, "");
+					break;
 				case TagReplacementMode.RemoveTrailingEnd:
+					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
+					if (!string.IsNullOrEmpty(tag.htmlEndTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, "");
+					break;
 				case TagReplacementMode.RemoveIncludingEnd:
-					tag.styleEndTag = "";
-					goto default;
+					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
+					if (!string.IsNullOrEmpty(tag.htmlEndTag))
+						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, "");
+					break;
 				default:
 					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
 						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
