@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 using ZenmeTra.Logging;
@@ -36,6 +37,12 @@ namespace Tests
             {
                 File.Copy(file, Path.Combine("DATA/system", Path.GetFileName(file)), true);
             }
+        }
+
+        /// <summary>The last line of this run's log file whose name starts with the prefix.</summary>
+        public static string LastLogLine(string filenamePrefix)
+        {
+            return File.ReadAllLines(Directory.GetFiles("DATA/logs", filenamePrefix + "*.log").Single()).Last();
         }
 
         public static string Write(string relativePath, string text)

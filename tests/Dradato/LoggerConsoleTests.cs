@@ -58,30 +58,25 @@ namespace Tests.Dradato
             return output.StartsWith(before) ? output.Substring(before.Length) : output;
         }
 
-        static string lastFileLine()
-        {
-            return File.ReadAllLines(Directory.GetFiles("DATA/logs", "U7M_*.log").Single()).Last();
-        }
-
         [Fact]
         public void LoggerWritesAcceptedLinesToTheFileAndTheConsole()
         {
             Assert.Equal("<b>CONSOLE - Unity TELTELIO - Check</b> v.2.1", console.headlineComponent.text);
             Assert.EndsWith("<color=#55a1ff><b>[ALL]</b>: Start of Check v.2.1</color>\n", console.outputComponent.text);
-            Assert.Matches(@"^\[TELTELIO\] \[ALL\] - \[[-\d :]+\]: Start of Check v\.2\.1$", lastFileLine());
+            Assert.Matches(@"^\[TELTELIO\] \[ALL\] - \[[-\d :]+\]: Start of Check v\.2\.1$", Workspace.LastLogLine("U7M_"));
 
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Warning;
             UnityLogger.Instance.warning("kept");
             UnityLogger.Instance.info("dropped");
             Assert.EndsWith("<color=#ffa500ff><b>[WARNING]</b>: kept</color>\n", console.outputComponent.text);
-            Assert.Matches(@"^\[TELTELIO\] \[WARNING\] - \[[-\d :]+\]: kept$", lastFileLine());
+            Assert.Matches(@"^\[TELTELIO\] \[WARNING\] - \[[-\d :]+\]: kept$", Workspace.LastLogLine("U7M_"));
             ApplicationLogger.setCurrentDebugLevel("notice");
             UnityLogger.Instance.debug("chatter");
             UnityLogger.Instance.warning("noticed");
-            Assert.EndsWith(": noticed", lastFileLine());
+            Assert.EndsWith(": noticed", Workspace.LastLogLine("U7M_"));
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
             UnityLogger.Instance.log(ApplicationLogger.DebugLevel.Normal, "encoder set up");
-            Assert.EndsWith(": encoder set up", lastFileLine());
+            Assert.EndsWith(": encoder set up", Workspace.LastLogLine("U7M_"));
 
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Off;
             UnityLogger.Instance.log(ApplicationLogger.DebugLevel.CRIT, "off");
@@ -90,7 +85,7 @@ namespace Tests.Dradato
             Assert.EndsWith("<color=#ff0000ff><b>[CRIT]</b>: critical</color>\n", console.outputComponent.text);
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.CMD;
             UnityLogger.Instance.log(ApplicationLogger.DebugLevel.CMD, "command");
-            Assert.EndsWith(": critical", lastFileLine());
+            Assert.EndsWith(": critical", Workspace.LastLogLine("U7M_"));
             Assert.DoesNotContain("off", console.outputComponent.text);
             Assert.DoesNotContain("chatter", console.outputComponent.text);
             Assert.DoesNotContain("command", console.outputComponent.text);

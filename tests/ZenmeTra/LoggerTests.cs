@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using ZenmeTra.Logging;
@@ -19,11 +17,6 @@ namespace Tests.ZenmeTra
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Info;
         }
 
-        private static string lastLine()
-        {
-            return File.ReadAllLines(Directory.GetFiles("DATA/logs", "App_*.log").Single()).Last();
-        }
-
         [Fact]
         public void WritesOnlyMessagesAtOrAboveTheThresholdIntoTheLogFile()
         {
@@ -32,13 +25,13 @@ namespace Tests.ZenmeTra
             ApplicationLogger.Instance.warning("kept " + marker);
             ApplicationLogger.Instance.info("dropped " + marker);
 
-            Assert.Matches(new Regex(@"^\[QX\] \[WARNING\] - \[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\]: kept " + marker + "$"), lastLine());
+            Assert.Matches(new Regex(@"^\[QX\] \[WARNING\] - \[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\]: kept " + marker + "$"), Workspace.LastLogLine("App_"));
 
             ApplicationLogger.CurrentDebugLevel = ApplicationLogger.DebugLevel.Off;
             ApplicationLogger.Instance.fatalError("dropped when off " + marker);
             ApplicationLogger.Instance.initialize("init " + marker);
-            Assert.EndsWith("init " + marker, lastLine());
-            Assert.Contains("[ALL]", lastLine());
+            Assert.EndsWith("init " + marker, Workspace.LastLogLine("App_"));
+            Assert.Contains("[ALL]", Workspace.LastLogLine("App_"));
         }
 
         [Fact]
