@@ -226,11 +226,6 @@ namespace Dradato.Unity.Utils.HTML2TMP
 						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, "");
 					break;
 				case TagReplacementMode.RemoveTrailingEnd:
-					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
-						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
-					if (!string.IsNullOrEmpty(tag.htmlEndTag))
-						htmlString = Regex.Replace(htmlString, tag.htmlEndTag, "");
-					break;
 				case TagReplacementMode.RemoveIncludingEnd:
 					if (!string.IsNullOrEmpty(tag.htmlBeginTag))
 						htmlString = Regex.Replace(htmlString, tag.htmlBeginTag, tag.styleBeginTag);
