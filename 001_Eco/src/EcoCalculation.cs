@@ -60,6 +60,10 @@ public class EcoCalculation
     inputRuntimeMonths = _inputRuntimeMonths;
 
 	getComparePump();
+	// Without a comparison pump (no power entered yet, or an empty table) the input is refused.
+	if (comparePump == null) {
+		return false;
+	}
 
 	calcN ();
 
@@ -295,6 +299,9 @@ public class EcoCalculation
 
 	public float runningTimeDayEcoPump ()
 	{
+		if (ecoPowerAttributes == null) {
+			setEcoPowerAttributesBySpeed (rotationSpeed);
+		}
 		// The runtime is capped at HOURS_PER_DAY, while the table row keeps its uncapped value.
 		if (Convert.ToSingle (ecoPowerAttributes ["Laufzeit pro Tag"]) > HOURS_PER_DAY) {
 			return HOURS_PER_DAY;
@@ -370,6 +377,9 @@ public class EcoCalculation
 
 	public float getNoise()
 	{
+		if (ecoPowerAttributes == null) {
+			setEcoPowerAttributesBySpeed (rotationSpeed);
+		}
 		// Returns the Lp value of the currently selected speed row.
 		return Convert.ToSingle (ecoPowerAttributes ["Lp"]);
 	}
@@ -387,6 +397,9 @@ public class EcoCalculation
   	}
   
 	public float getP1(){
+		if (ecoPowerAttributes == null) {
+			setEcoPowerAttributesBySpeed (rotationSpeed);
+		}
 		// Returns the selected row's P1 scaled by 1000.
 		return Convert.ToSingle (ecoPowerAttributes ["P1"])*1000;
 	}

@@ -29,6 +29,7 @@ public class EcoItemElementCalcInfo
         yield return data;
 
         string[] lines = Regex.Split(data.text, lineSplits);
+        data.Dispose();
         if (lines.Length > 1)
         {
             string[] header = Regex.Split(lines[1], cellSplits);
@@ -37,7 +38,7 @@ public class EcoItemElementCalcInfo
             for (int j = 3; j < lines.Length; j++)
             {
                 string[] rowCells = Regex.Split(lines[j], cellSplits);
-                if (rowCells.Length == 0)
+                if (rowCells.Length == 0 || lines[j].Length == 0)
                 {
                     continue;
                 }

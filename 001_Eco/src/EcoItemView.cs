@@ -176,11 +176,13 @@ public class EcoItemView : MonoBehaviour {
       prevPayBack =  prevHDEco = 0;
       prevCostSliderExisting = 0;
 
-      targetTotalSave = targetPowerSave = targetMoneySave = 0;
+      targetTotalSave = targetPowerSave = targetMoneySave = targetNoiseLevel = 0;
       targetPYExisting = targetPYEco = targetMYExisting = targetMYEco = 0;
       targetHDExisting = 0;
-      targetHDEco = 0;
+      targetHDEco = targetPayBack = 0;
       targetCostSliderExisting = 0;
+
+      blockedDisplayNextN = blockedDisplayPrevN = false;
 
       calcValuesSet = false;
 

@@ -192,7 +192,7 @@ public class EcoMainSceneController : MonoBehaviour
     //Captures a screenshot and opens the application's data folder in Explorer (only works on Windows desktop)
     public void clickEmail()
     {
-        ScreenCapture.CaptureScreenshot(@"ECOCHECK.jpg");
+        ScreenCapture.CaptureScreenshot(Application.dataPath + "/ECOCHECK.png");
         var p = Application.dataPath.Replace("/", @"\");
         Debug.Log(p);
         System.Diagnostics.Process.Start(@"explorer.exe","/root," + p);

@@ -87,6 +87,10 @@ public class EcoMenuController : MonoBehaviour {
             }
             index += scrollStep;
         }
+        // All items fit: the menu's one position is its start.
+        if (snapPositions.Count == 0) {
+            snapPositions.Add(0);
+        }
     }
 
     private void calcScrollStep() {
@@ -131,6 +135,9 @@ public class EcoMenuController : MonoBehaviour {
             currentPosIndex++;
         } else {
             currentPosIndex--;
+        }
+        if (currentPosIndex > snapPositions.Count - 1) {
+            currentPosIndex = snapPositions.Count - 1;
         }
         menu.GetComponent<RectTransform>().localPosition = new Vector2(snapPositions[currentPosIndex], menu.GetComponent<RectTransform>().localPosition.y);
     }

@@ -24,6 +24,8 @@ public class EcoRelativPositioning : MonoBehaviour
 
         if(relativeToScreenSize && (Screen.height / 1080f) > 1) {
             currentSpace = space * (Screen.height / 1080f);
+        } else {
+            currentSpace = space;
         }
 
         if (horizontalPositioning) {

@@ -80,8 +80,8 @@ public class EcoScaler : MonoBehaviour {
         if (scaleHeight && !WithoutMaxHeight) {
             float value = scaleHeightRef * scale;
 
-            if (maxHeightRef != null && value > maxHeightRef.sizeDelta.x) {
-                value = maxHeightRef.sizeDelta.x;
+            if (maxHeightRef != null && value > maxHeightRef.sizeDelta.y) {
+                value = maxHeightRef.sizeDelta.y;
             }
 
             GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, value);

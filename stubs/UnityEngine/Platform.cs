@@ -334,7 +334,7 @@ namespace UnityEngine
     /// (so isDone is true right away; a coroutine yielding it still resumes in the next frame);
     /// http(s) is fetched on a task. On failure error holds the message, text is "" and bytes empty.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         volatile bool done;
@@ -393,6 +393,9 @@ namespace UnityEngine
         public string text { get { return content; } }
         public byte[] bytes { get { return data; } }
         public string error { get { return failure; } }
+
+        /// <summary>Nothing native is held here; the download's data stays readable.</summary>
+        public void Dispose() { }
     }
 
     public enum FilterMode

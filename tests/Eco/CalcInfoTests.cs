@@ -11,7 +11,7 @@ namespace Tests.Eco
         {
             Workspace.Reset();
             EcoItemElementCalcInfo table = new EcoItemElementCalcInfo(Workspace.Write("table.csv",
-                "Title\r\nn;Q\tP1;Note;Empty\r\n1/min;m³/h;kW;;\r\n1500;1,25\t0,006;slow;\n2000;2;0,010"));
+                "Title\r\nn;Q\tP1;Note;Empty\r\n1/min;m³/h;kW;;\r\n1500;1,25\t0,006;slow;\n2000;2;0,010\r\n"));
             IEnumerator load = table.loadAndParseTBLAsync();
             while (load.MoveNext()) { }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Eco.XML;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -95,6 +96,27 @@ namespace Tests.Eco
             Assert.Equal("0", EcoApp.Value("ItemView"));
             Assert.Equal("kWh/year", EcoApp.Value(VALUES + "PowerYearEco"));
             Assert.Equal("0", EcoApp.Value("DisplayImg/NText"));
+
+            // A fixed-speed display shows the P of a speed row even before any calculation.
+            EcoApp.Run("press EcoLine 25-4", "frames 2");
+            Assert.Empty(Engine.Exceptions);
+            Assert.Equal("EcoLine 25-4", EcoApp.Value("EcoLine 25-4/Title"));
+        }
+
+        [Fact]
+        public void E3_TheCalculationNeedsAComparisonPumpAndReadsItsRowLazily()
+        {
+            EcoApp.Start();
+            EcoItemElement pump = EcoContentXMLParser.Instance.ItemList.Find(e => e.Id == "EcoLine 25-6");
+            EcoCalculation calc = new EcoCalculation(pump);
+            Assert.False(calc.getInputs(30, 0, 16, 8));
+            Assert.True(calc.getInputs(30, 0.04f, 16, 8));
+            Assert.Equal(26, calc.getNoise());
+
+            calc = new EcoCalculation(pump);
+            calc.getInputs(30, 0.04f, 16, 8);
+            Assert.Equal(17.33f, calc.runningTimeDayEcoPump(), 2);
+            Assert.Equal(3000, calc.RotationSpeed);
         }
 
         [Fact]
@@ -260,7 +282,9 @@ namespace Tests.Eco
             Assert.False(EcoApp.Open("MailPopUp"));
             string bin = Path.Combine(Workspace.Root, "bin");
             string opened = Path.Combine(Workspace.Root, "opened.txt");
+            string shot = EcoApp.ProgramData + "/ECOCHECK.png";
             File.Delete(opened);
+            File.Delete(shot);
             Workspace.Write("bin/explorer.exe", "#!/bin/sh\nprintf '%s' \"$1\" > " + opened + ".tmp && mv " + opened + ".tmp " + opened + "\n");
             File.SetUnixFileMode("bin/explorer.exe", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
             string path = Environment.GetEnvironmentVariable("PATH");
@@ -274,7 +298,7 @@ namespace Tests.Eco
             {
                 Environment.SetEnvironmentVariable("PATH", path);
             }
-            byte[] png = File.ReadAllBytes("ECOCHECK.jpg");
+            byte[] png = File.ReadAllBytes(shot);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
             for (int i = 0; i < 100 && !File.Exists(opened); i++) Thread.Sleep(50);
             Assert.Equal("/root," + EcoApp.ProgramData.Replace("/", "\\"), File.ReadAllText(opened).Trim());

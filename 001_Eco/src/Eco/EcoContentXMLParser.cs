@@ -108,6 +108,7 @@ namespace Eco {
                 doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(data.text);
+                data.Dispose();
 
                 rootNode = doc.DocumentElement.SelectSingleNode("/" + ROOT_NODE);
                 parseNodes();
@@ -264,6 +265,7 @@ namespace Eco {
                 doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(data.text);
+                data.Dispose();
 
                 rootNode = doc.DocumentElement.SelectSingleNode("/" + ROOT_NODE);
                 this.parseNodes();
