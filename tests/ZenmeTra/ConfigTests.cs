@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -85,6 +86,7 @@ namespace Tests.ZenmeTra
 
             Assert.Equal(new[] { "de_DE", "en_GB", "fr_FR" }, config.AllLanguages.Select(l => l.LocaleCode).OrderBy(c => c));
             Assert.Equal("de_DE", config.DefaultLanguage.LocaleCode);
+            Assert.Equal("Deutsch", ConfigLanguage.getLanguageNameIn(config.DefaultLanguage.CulturInfo, "de_DE"));
             Assert.Equal(5, config.IdleTimeout);
             XmlDocument saved = new XmlDocument();
             saved.Load(USER);
@@ -111,6 +113,7 @@ namespace Tests.ZenmeTra
             XMLConfig config = XMLConfig.Instance;
             NodeConfig user = config.UserConfig;
             user.IdleTimeout = 60;
+            user.TeaserTimeout = 30;
             user.MaxDistanceOrbit = 9f;
             user.DebugLvl = ApplicationLogger.DebugLevel.Warning;
             user.Languages.DefaultLanguage = user.Languages.AllLanguages[0];
@@ -120,6 +123,7 @@ namespace Tests.ZenmeTra
             config.cleanUp();
             config = XMLConfig.Instance;
             Assert.Equal(60, config.IdleTimeout);
+            Assert.Equal(30, config.TeaserTimeout);
             Assert.Equal(9f, config.MaxDistanceOrbit);
             Assert.Equal(ApplicationLogger.DebugLevel.Warning, config.DebugLvl);
             Assert.Equal("de_DE", config.DefaultLanguage.LocaleCode);
@@ -129,6 +133,24 @@ namespace Tests.ZenmeTra
             Assert.Equal(120, config.IdleTimeout);
             Assert.Equal(60, config.getActiveGraphicPreset().MaxFPS);
             Assert.Contains("idle=\"120\"", File.ReadAllText(USER));
+        }
+
+        [Fact]
+        public void DecimalsAreReadAndWrittenInvariantUnderAGermanSystem()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            XMLConfig config = XMLConfig.Instance;
+            Assert.Equal(7.5f, config.MaxDistanceOrbit);
+            config.UserConfig.TouchZoomSpeed = 2.5f;
+            config.Input.DragSpeedMultiplierTouch = 0.5f;
+            config.Input.ZoomSpeedMultiplier = 1.75f;
+            config.UserConfig.save();
+
+            config.cleanUp();
+            config = XMLConfig.Instance;
+            Assert.Equal(2.5f, config.TouchZoomSpeed);
+            Assert.Equal(0.5f, config.Input.DragSpeedMultiplierTouch);
+            Assert.Equal(1.75f, config.Input.ZoomSpeedMultiplier);
         }
 
         [Fact]

@@ -78,8 +78,8 @@ namespace Tests.ZenmeTra
 
             Dictionary<string, NodeFile> single = AbstractXMLParser.parseLocalizedFiles(node("<n><file src=\"one.png\"/></n>"));
             Assert.Equal(new[] { AbstractXMLParser.FALLBACK }, single.Keys);
-            Assert.Throws<ArgumentException>(() => AbstractXMLParser.parseLocalizedFiles(node(
-                "<n><file src=\"a\" locale=\"de_DE\"/><file src=\"b\" locale=\"de_DE\"/></n>")));
+            Assert.Equal("a", AbstractXMLParser.parseLocalizedFiles(node(
+                "<n><file src=\"a\" locale=\"de_DE\"/><file src=\"b\" locale=\"de_DE\"/></n>"))["de_DE"].Src);
         }
 
         [Fact]
@@ -196,6 +196,8 @@ namespace Tests.ZenmeTra
             XMLSnippetFactory factory = new XMLSnippetFactory("DATA/snippets/");
             ConfigLanguages languages = factory.loadSnippet<ConfigLanguages>("languages.xml");
             Assert.Equal("de_DE", languages.DefaultLanguage.LocaleCode);
+            Assert.True(languages.removeLanguage(languages.DefaultLanguage));
+            Assert.Empty(languages.AllLanguages);
             languages.addLanguage("it_IT", "Italiano", false);
             factory.saveSnippet();
             Assert.Contains("<language code=\"it_IT\" isActive=\"False\">Italiano</language>", File.ReadAllText("DATA/snippets/languages.xml"));
@@ -255,6 +257,8 @@ namespace Tests.ZenmeTra
             NodeChangeLogEntry created = new NodeChangeLogEntry(log.OwnerDocument, log, "2.0", null, "New", null);
             Assert.Equal("<changelog><change version=\"2.0\">New</change></changelog>", log.OuterXml);
             Assert.Null(created.Author);
+            created.Author = "lee";
+            Assert.Equal("lee", created.XmlNode.Attributes["author"].Value);
         }
     }
 }

@@ -83,8 +83,7 @@ namespace ZenmeTra.XML
 		/// Maps each file child's Locale to its NodeFile, plus a FALLBACK entry, and returns null
 		/// when there are no file children. A child marked fallback="true" is stored under both
 		/// FALLBACK and its locale. A single unmarked child is stored only under FALLBACK. A second
-		/// fallback or a repeated locale is logged, and then Dictionary.Add throws
-		/// ArgumentException.
+		/// fallback or a repeated locale is logged and skipped, so the first one stays.
 		/// </summary>
 		public static Dictionary<string, NodeFile> parseLocalizedFiles(XmlNode parent)
 		{
@@ -102,7 +101,7 @@ namespace ZenmeTra.XML
 						{
 							ApplicationLogger.Instance.error("paresLocalizedFiles - FALLBACK allready set for " + file.Src);
 						}
-						files.Add(FALLBACK, file);
+						else files.Add(FALLBACK, file);
 					}
                     
 					if (children.Count == 1 && ! files.ContainsKey(FALLBACK))
@@ -115,7 +114,7 @@ namespace ZenmeTra.XML
 					{
 						ApplicationLogger.Instance.error("paresLocalizedFiles - locale: " + file.Locale + " allready set for " + file.Src);
 					}
-					files.Add(file.Locale, file);
+					else files.Add(file.Locale, file);
 				}
 			}
 			
@@ -125,8 +124,8 @@ namespace ZenmeTra.XML
 		
 		/// <summary>
 		/// Works like parseLocalizedFiles, keyed by the language attribute and without the
-		/// duplicate logging, so a repeated language or a second fallback throws directly. Literal
-		/// "\n" sequences become newlines before trimming.
+		/// duplicate check, so a repeated language or a second fallback throws ArgumentException.
+		/// Literal "\n" sequences become newlines before trimming.
 		/// </summary>
 		public static Dictionary<string, string> parseLocalizedText(XmlNode parent)
 		{

@@ -36,7 +36,7 @@ namespace ZenmeTra.XML.Common
             set
             {
                 this.author = value;
-                this.xmlNode.Attributes["author"].Value = value;
+                ((XmlElement)xmlNode).SetAttribute("author", value);
             }
         }
         public string Description
@@ -63,6 +63,10 @@ namespace ZenmeTra.XML.Common
                 if (value != null && value != "")
                 {
                     ((XmlElement)xmlNode).SetAttribute("date",value);
+                }
+                else
+                {
+                    ((XmlElement)xmlNode).RemoveAttribute("date");
                 }
             }
         }

@@ -114,7 +114,7 @@ namespace  ZenmeTra.XML.Config
             set
             {
                 isActive = value;
-                this.xmlNode.Attributes["isActive"].Value = value.ToString().ToLower();
+                ((XmlElement)this.xmlNode).SetAttribute("isActive", value.ToString().ToLower());
             }
         }
 
@@ -128,7 +128,7 @@ namespace  ZenmeTra.XML.Config
             set
             {
                 this.maxFPS = value;
-                this.xmlNode.Attributes["maxFPS"].Value = value.ToString();
+                ((XmlElement)this.xmlNode).SetAttribute("maxFPS", value.ToString());
             }
         }
 

@@ -50,7 +50,8 @@ namespace  ZenmeTra.XML.Config
             set
             {
                 this.defaultVirtualKeyboard = value;
-                this.xmlNode.SelectSingleNode("virtualKeyboard").Attributes["defaultSetting"].Value = this.defaultVirtualKeyboard.ToString();
+                System.Xml.XmlNode keyboardNode = this.xmlNode.SelectSingleNode("virtualKeyboard") ?? this.xmlNode.PrependChild(this.xmlNode.OwnerDocument.CreateElement("virtualKeyboard"));
+                ((XmlElement)keyboardNode).SetAttribute("defaultSetting", this.defaultVirtualKeyboard.ToString());
             }
         }
 
@@ -82,7 +83,7 @@ namespace  ZenmeTra.XML.Config
                 this.dragSpeedMultiplierTouch = value;
                 if (nodeGestures != null)
                 {
-                    nodeGestures.Attributes["dragSpeedTouch"].Value = this.dragSpeedMultiplierTouch.ToString();
+                    ((XmlElement)nodeGestures).SetAttribute("dragSpeedTouch", this.dragSpeedMultiplierTouch.ToString(CultureInfo.InvariantCulture));
                 }
             }
         }
@@ -130,7 +131,7 @@ namespace  ZenmeTra.XML.Config
                 this.zoomSpeedMultiplier = value;
                 if (nodeGestures != null)
                 {
-                    nodeGestures.Attributes["zoomSpeed"].Value = this.zoomSpeedMultiplier.ToString();
+                    nodeGestures.Attributes["zoomSpeed"].Value = this.zoomSpeedMultiplier.ToString(CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -146,7 +147,7 @@ namespace  ZenmeTra.XML.Config
             set
             {
                 this.isCursorVisible = value;
-                this.xmlNode.Attributes["isCursorVisible"].Value = this.isCursorVisible.ToString().ToLower();
+                ((XmlElement)this.xmlNode).SetAttribute("isCursorVisible", this.isCursorVisible.ToString().ToLower());
             }
         }
 

@@ -148,13 +148,13 @@ namespace ZenmeTra.XML.Config
 
         public static string getLanguageNameIn(CultureInfo ci, string localecode)
         {
-            CultureInfo prevci = Thread.CurrentThread.CurrentCulture;
+            CultureInfo prevci = Thread.CurrentThread.CurrentUICulture;
             CultureInfo switchedCI = new CultureInfo(localecode.Replace("_", "-"));
             if (switchedCI == null)
             {
                 return "undefined";
             }
-            Thread.CurrentThread.CurrentCulture = switchedCI;
+            Thread.CurrentThread.CurrentUICulture = switchedCI;
 
             string nameIn = "";
             if (ci.IsNeutralCulture)
@@ -165,7 +165,7 @@ namespace ZenmeTra.XML.Config
             {
                 nameIn = ci.Parent.DisplayName;
             }
-            Thread.CurrentThread.CurrentCulture = prevci;
+            Thread.CurrentThread.CurrentUICulture = prevci;
             return nameIn;
         }
 

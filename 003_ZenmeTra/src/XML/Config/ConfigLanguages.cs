@@ -134,7 +134,7 @@ namespace ZenmeTra.XML.Config
 				}
 			}
 
-            if (this.DefaultLanguage == lang)
+            if (this.DefaultLanguage == lang && this.allLanguages.Count > 0)
             {
                 this.DefaultLanguage = this.allLanguages[0];
                 this.xmlNode.Attributes["defaultLanguage"].Value = this.allLanguages[0].LocaleCode;
@@ -151,6 +151,7 @@ namespace ZenmeTra.XML.Config
 			
 			this.xmlNode = this.docXml.DocumentElement;
 
+            this.allLanguages = new List<ConfigLanguage>();
             this.parseNodes();
         }
 

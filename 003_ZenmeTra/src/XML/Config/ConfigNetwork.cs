@@ -37,7 +37,7 @@ namespace ZenmeTra.XML.Config
             set
             {
                 this.name = value;
-                xmlNode.Attributes["name"].Value = this.name;
+                ((XmlElement)xmlNode).SetAttribute("name", this.name);
             }
         }
 
@@ -287,7 +287,7 @@ namespace ZenmeTra.XML.Config
             set
             {
                 this.port = value;
-                this.xmlNode.Attributes["port"].Value = this.port.ToString();
+                ((XmlElement)this.xmlNode).SetAttribute("port", this.port.ToString());
             }
         }
 

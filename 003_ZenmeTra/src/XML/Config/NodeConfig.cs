@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Linq;
 using ZenmeTra.Logging;
@@ -65,7 +66,7 @@ namespace ZenmeTra.XML.Config
             get { return scrollSpeedOrbit; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["turnspeed"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["turnspeed"].Value = value.ToString(CultureInfo.InvariantCulture);
                 scrollSpeedOrbit = value;
             }
         }
@@ -74,7 +75,7 @@ namespace ZenmeTra.XML.Config
             get { return minDistanceOrbit; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["min"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["min"].Value = value.ToString(CultureInfo.InvariantCulture);
                 minDistanceOrbit = value;
             }
         }
@@ -83,7 +84,7 @@ namespace ZenmeTra.XML.Config
             get { return maxDistanceOrbit; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["max"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["max"].Value = value.ToString(CultureInfo.InvariantCulture);
                 maxDistanceOrbit = value;
             }
         }
@@ -92,7 +93,7 @@ namespace ZenmeTra.XML.Config
             get { return touchZoomSpeed; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["touchzoomspeed"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/orbit").Attributes["touchzoomspeed"].Value = value.ToString(CultureInfo.InvariantCulture);
                 touchZoomSpeed = value;
             }
         }
@@ -102,7 +103,7 @@ namespace ZenmeTra.XML.Config
             get { return rotateHorSpeed; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["horspeed"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["horspeed"].Value = value.ToString(CultureInfo.InvariantCulture);
                 rotateHorSpeed = value;
             }
         }
@@ -111,7 +112,7 @@ namespace ZenmeTra.XML.Config
             get { return rotateVerSpeed; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["verspeed"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["verspeed"].Value = value.ToString(CultureInfo.InvariantCulture);
                 rotateVerSpeed = value;
             }
         }
@@ -120,7 +121,7 @@ namespace ZenmeTra.XML.Config
             get { return rotateEasingTime; }
             set
             {
-                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["easingtime"].Value = value.ToString();
+                rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/rotateproduct").Attributes["easingtime"].Value = value.ToString(CultureInfo.InvariantCulture);
                 rotateEasingTime = value;
             }
         }
@@ -129,6 +130,7 @@ namespace ZenmeTra.XML.Config
             get { return teaserTimeout; }
             set
             {
+                ((XmlElement)rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/timeouts")).SetAttribute("teaser", value.ToString());
                 teaserTimeout = value;
             }
         }
@@ -245,6 +247,7 @@ namespace ZenmeTra.XML.Config
         private bool parseTimeouts()
         {
             XmlNode timeouts = rootNode.SelectSingleNode("/" + ROOT_NODE + "/docConfig/timeouts");
+            if (timeouts == null) return true;
             if (timeouts.Attributes["idle"] != null)
             {
                 idleTimeout = Int32.Parse(timeouts.Attributes["idle"].Value);
@@ -263,19 +266,19 @@ namespace ZenmeTra.XML.Config
             {
                 if (orbit.Attributes["turnspeed"] != null)
                 {
-                    scrollSpeedOrbit = Single.Parse(orbit.Attributes["turnspeed"].Value);
+                    scrollSpeedOrbit = Single.Parse(orbit.Attributes["turnspeed"].Value, CultureInfo.InvariantCulture);
                 }
                 if (orbit.Attributes["touchzoomspeed"] != null)
                 {
-                    touchZoomSpeed = Single.Parse(orbit.Attributes["touchzoomspeed"].Value);
+                    touchZoomSpeed = Single.Parse(orbit.Attributes["touchzoomspeed"].Value, CultureInfo.InvariantCulture);
                 }
                 if (orbit.Attributes["min"] != null)
                 {
-                    minDistanceOrbit = Single.Parse(orbit.Attributes["min"].Value);
+                    minDistanceOrbit = Single.Parse(orbit.Attributes["min"].Value, CultureInfo.InvariantCulture);
                 }
                 if (orbit.Attributes["max"] != null)
                 {
-                    maxDistanceOrbit = Single.Parse(orbit.Attributes["max"].Value);
+                    maxDistanceOrbit = Single.Parse(orbit.Attributes["max"].Value, CultureInfo.InvariantCulture);
                 }
             }
             return true;
@@ -289,15 +292,15 @@ namespace ZenmeTra.XML.Config
             {
                 if (rotateProduct.Attributes["horspeed"] != null)
                 {
-                    rotateHorSpeed = Single.Parse(rotateProduct.Attributes["horspeed"].Value);
+                    rotateHorSpeed = Single.Parse(rotateProduct.Attributes["horspeed"].Value, CultureInfo.InvariantCulture);
                 }
                 if (rotateProduct.Attributes["verspeed"] != null)
                 {
-                    rotateVerSpeed = Single.Parse(rotateProduct.Attributes["verspeed"].Value);
+                    rotateVerSpeed = Single.Parse(rotateProduct.Attributes["verspeed"].Value, CultureInfo.InvariantCulture);
                 }
                 if (rotateProduct.Attributes["easingtime"] != null)
                 {
-                    rotateEasingTime = Single.Parse(rotateProduct.Attributes["easingtime"].Value);
+                    rotateEasingTime = Single.Parse(rotateProduct.Attributes["easingtime"].Value, CultureInfo.InvariantCulture);
                 }
             }
             
