@@ -156,6 +156,18 @@ namespace Tests.Dradato
             Assert.Equal("English", Shown(dropdowns[0]));
         }
 
+        [Fact]
+        public void AClearedIdleTimeoutKeepsItsValueAndTheOtherSettingsAreSaved()
+        {
+            Build();
+            timeout.text = "";
+            toggles[3].isOn = true;
+            canvas.submitBtn.onClick.Invoke();
+            Assert.Equal(1, saved);
+            Assert.Contains("idle=\"120\"", File.ReadAllText(USER));
+            Assert.Contains("code=\"fr_FR\" isActive=\"true\"", File.ReadAllText(USER));
+        }
+
         static ConfigTabParamLine Line(ConfigIODevice device, string name)
         {
             GameObject root = new GameObject(name);

@@ -185,6 +185,13 @@ namespace Tests.Dradato
                 controller.enabled = false;
                 Assert.False(connector("isConnected") || connector("isPolling"));
                 Assert.Equal(0, controller.Value);
+
+                // the utility quits while polling
+                controller.enabled = true;
+                frames(10);
+                utility.Kill();
+                frames(5);
+                Assert.False(connector("isConnected"));
             }, utility);
         }
 

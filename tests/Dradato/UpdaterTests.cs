@@ -194,6 +194,70 @@ namespace Tests.Dradato
             Assert.Equal("Content version 1.2.0 is available.", updater.UpdateAvailableText);
         }
 
+        /// <summary>Drops what a download started under it reports back, as when the program quits; tells when it is done.</summary>
+        class Quit : SynchronizationContext
+        {
+            public readonly ManualResetEventSlim Downloaded = new ManualResetEventSlim();
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (state is System.ComponentModel.AsyncCompletedEventArgs) Downloaded.Set();
+            }
+        }
+
+        /// <summary>Starts the offered update and quits once its first file is downloaded.</summary>
+        void Interrupt()
+        {
+            Check();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            Quit quit = new Quit();
+            SynchronizationContext.SetSynchronizationContext(quit);
+            updater.startUpdate();
+            SynchronizationContext.SetSynchronizationContext(previous);
+            Assert.True(quit.Downloaded.Wait(5000));
+        }
+
+        [Fact]
+        public void AnUpdateInterruptedAfterRemovingFilesIsStillOfferedAndResumingInstallsAllItsFiles()
+        {
+            Content("1.0.0", "app/lib/a.png", "app/xml/gone.xml");
+            Build();
+            Update();
+            Workspace.Write("server/app/lib/a.png", "new");
+            File.Delete("server/app/xml/gone.xml");
+            Content("1.1.0", "app/lib/b.png");
+            Interrupt();
+            Check();
+            Assert.Equal("Content version 1.1.0 is available.", updater.UpdateAvailableText);
+            Update();
+            Assert.Equal(("new", "app/lib/b.png"), (File.ReadAllText("DATA/appcms/a.png"), File.ReadAllText("DATA/appcms/b.png")));
+            Assert.False(File.Exists("DATA/system/gone.xml"));
+            Assert.Equal("100%", total.text);
+
+            // every file of this one is in the temp folder when it quits
+            Workspace.Write("server/app/lib/a.png", "newer");
+            File.Delete("server/app/lib/b.png");
+            Content("1.2.0");
+            Interrupt();
+            Update();
+            Assert.Equal("newer", File.ReadAllText("DATA/appcms/a.png"));
+            Assert.Contains("<version>1.2.0</version>", File.ReadAllText("DATA/system/downloadIndex.xml"));
+        }
+
+        [Fact]
+        public void AFileThatCannotBeInstalledRaisesTheErrorEventNotTheFinishedOne()
+        {
+            Content("1.0.0", "app/lib/a.png");
+            Build();
+            Update();
+            Content("1.1.0", "app/lib/c.png");
+            Directory.CreateDirectory("DATA/appcms/c.png");
+            Check();
+            updater.startUpdate();
+            RunUntil(() => errors == 1);
+            Assert.Equal(1, finished);
+            Assert.False(updater.IsUpdating);
+        }
+
         [Fact]
         public void AServerThatDoesNotAnswerRaisesTheErrorEvent()
         {

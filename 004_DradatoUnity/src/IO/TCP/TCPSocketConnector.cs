@@ -116,6 +116,8 @@ namespace Dradato.Unity.IO.TCP {
                 do
                 {
                     bytes = this.stream.Read(data, 0, data.Length);
+                    // 0 bytes: the utility has closed the connection
+                    if (bytes == 0) this.serverError = true;
                     responseData += Encoding.ASCII.GetString(data, 0, bytes);
                 }
                 // This loop is in case the u recive data in more than onr packet

@@ -165,9 +165,9 @@ namespace Dradato.Unity.UI.Prefabs.Config
 
         public override void save()
         {
-            if (inputTimeout != null)
+            if (inputTimeout != null && int.TryParse(inputTimeout.text, out int idle))
             {
-                XMLConfig.Instance.UserConfig.IdleTimeout = int.Parse(inputTimeout.text);
+                XMLConfig.Instance.UserConfig.IdleTimeout = idle;
             }
             if (toggleCursor != null)
             {

@@ -388,10 +388,11 @@ namespace Dradato.Unity.UI.Prefabs.Updater
                     {
                         ApplicationLogger.Instance.warning("InAppUpdater - File doesn't exist in temp -> downloadqueue " + newDlifileList[i].path);
                         downloadQueue.Enqueue(newDlifileList[i]);
-                        updateList.Add(newDlifileList[i]);
                         updateFileText(newDlifileList[i], true);
                     }
+                    updateList.Add(newDlifileList[i]);
                 }
+                downloadCounter = updateList.Count - downloadQueue.Count;
 
                 ApplicationLogger.Instance.info("InAppUpdater - Amount of files: " + updateList.Count);
 
@@ -578,6 +579,9 @@ namespace Dradato.Unity.UI.Prefabs.Updater
             catch (Exception ex)
             {
                 ApplicationLogger.Instance.error("InAppUpdater - error moving files: " + ex);
+                isUpdating = false;
+                isError = true;
+                return;
             }
 
             ApplicationLogger.Instance.info("InAppUpdater - Move files completed.");
@@ -678,8 +682,6 @@ namespace Dradato.Unity.UI.Prefabs.Updater
                     {
                         ApplicationLogger.Instance.warning("InAppUpdater - skipping file outside of content folder: " + oldDlifileList[i].path);
                     }
-
-                    File.Copy(tmpPath + "/downloadIndex.xml", systemPath + "/downloadIndex.xml", true);
                 }
             }
         }
