@@ -244,9 +244,13 @@ namespace UnityEngine
     {
         public const float Deg2Rad = (float)(Math.PI / 180.0);
 
+        public const float Rad2Deg = (float)(180.0 / Math.PI);
+
         public static float Sin(float f) { return (float)Math.Sin(f); }
 
         public static float Cos(float f) { return (float)Math.Cos(f); }
+
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
         public static float Max(float a, float b) { return a > b ? a : b; }
 

@@ -40,6 +40,8 @@ namespace Tests.Dradato
         public void ConvertsAPageWithTheDefaultTables()
         {
             Assert.Equal(Converted, convert(Html2TextMeshPro.DEFAULT_OPTION));
+            File.WriteAllText("html/page.html", Page.Replace("<!-- note -->", "<!-- note\non two lines -->"));
+            Assert.Equal(Converted, convert(Html2TextMeshPro.DEFAULT_OPTION));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Dradato.Unity.Components {
 		#region Unity lifecycle
 			protected override void Update () {
 				if(!BlendController.Instance.Ready){
-					if(animator.speed>0f){
+					if(animator != null && animator.speed>0f){
 						animator.speed=0f;
 					}
 					return;
@@ -110,7 +110,7 @@ namespace Dradato.Unity.Components {
 		
 		public void resetZoom(){
 			this.sceneCameraBehaviour.zoomFoV(this.maxFoV);
-			this.currentZoomValue = this.maxFoV;
+			this.currentZoomValue = 1f;
 		}
 	}
 }

@@ -91,7 +91,8 @@ namespace Dradato.Unity.Components
 			maxDifference = zoomSpeedMultiplier * Screen.width / 16;
 
 			//Stop the animation. Need to scroll manually 
-			animator.speed = 0;
+			if (animator != null)
+				animator.speed = 0;
 			//If the variable currentAnimationTimeis not known, stop by the beginning of the animation
 			if (currentAnimationTime == -1) {
 				startAnimationTime = 0;
@@ -99,7 +100,7 @@ namespace Dradato.Unity.Components
 			} else {
 				startAnimationTime = currentAnimationTime;
 				//If resolveInstant-Flag is set, make an movement to start immediately
-				if (resolveInstant) {
+				if (resolveInstant && animator != null) {
 					animator.Play ("expl", 0, targetAnimationTime);
 					resolveInstant = false;
 				}

@@ -74,13 +74,13 @@ namespace Dradato.Unity.Security {
 			try
 			{
 				// Create a file stream to read the encrypted file back.
-				FileStream fsInput = new FileStream(sInputFilename, FileMode.Open, FileAccess.Read);
+				using FileStream fsInput = new FileStream(sInputFilename, FileMode.Open, FileAccess.Read);
 
 				// Create a symmetric algorithm.
 				SymmetricAlgorithm alg = Cryptonite.RijndaelFactory(CipherMode.CBC, PaddingMode.PKCS7);
 
 				// Create the streams used for decryption.
-				CryptoStream cryptoStream = Cryptonite.createDecryptionStream(alg, fsInput, sKey, sIv);
+				using CryptoStream cryptoStream = Cryptonite.createDecryptionStream(alg, fsInput, sKey, sIv);
 				if(asString){
 					// Read the data out of the crypto stream.
 					StreamReader reader = new StreamReader(cryptoStream);

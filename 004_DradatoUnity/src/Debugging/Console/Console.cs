@@ -232,7 +232,7 @@ namespace Dradato.Unity.Debugging.Console
       this.writeln( MessageType.Command, cmd );
 
       // Get Command/Parameters
-      string[] input = cmd.Split( ' ' );
+      string[] input = Regex.Split( cmd, " +" );
 
       // Check If Command Exists
       if( !this.commandList.ContainsKey( input[0] ) )

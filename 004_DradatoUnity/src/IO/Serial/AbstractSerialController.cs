@@ -213,7 +213,10 @@ namespace Dradato.Unity.IO.Serial
             this.setup();
 
             this.serialPort.Open();
-            portsInUse.Add(this.comPortName);
+            if (!portsInUse.Contains(this.comPortName))
+            {
+                portsInUse.Add(this.comPortName);
+            }
 
             if (!this.serialPort.IsOpen)
             {

@@ -52,8 +52,8 @@ namespace Dradato.Unity.IO.Serial
 
         // Calibration
         [Header("Calibration:")]
-        public double valueLeft = 0;
-        public double valueRight = 0;
+        public double valueLeft = -1;
+        public double valueRight = -1;
 
         public bool switchSides;
 

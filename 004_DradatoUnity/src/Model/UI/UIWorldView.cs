@@ -44,7 +44,12 @@ namespace Dradato.Unity.Model.UI
 			{
 				firmapath = XMLUnityUI.Instance.Creator + "/";
 			}
-			return PathDefinitions.pathDataROnly() + firmapath + AbstractXMLParser.getLocalizedValue<ZenmeTra.XML.Common.NodeFile>(files, localecode).Src;
+			ZenmeTra.XML.Common.NodeFile file = AbstractXMLParser.getLocalizedValue<ZenmeTra.XML.Common.NodeFile>(files, localecode);
+			if (file == null)
+			{
+				return null;
+			}
+			return PathDefinitions.pathDataROnly() + firmapath + file.Src;
 		}
 
 		protected void parseVideo(XmlNode node)

@@ -53,8 +53,8 @@ namespace Dradato.Unity.Scene.Cam
 			base.Awake();
 			radius = Vector3.Distance(theCamera.transform.position, anchorPositionTarget);
 
-			pitchAngle = theCamera.transform.rotation.x;
-			yawAngle = Vector3.Angle(theCamera.transform.position, anchorPositionTarget);
+			pitchAngle = Mathf.DeltaAngle(0, theCamera.transform.rotation.eulerAngles.x);
+			yawAngle = Mathf.Atan2(theCamera.transform.position.x - anchorPositionTarget.x, theCamera.transform.position.z - anchorPositionTarget.z) * Mathf.Rad2Deg;
 		}
 		protected override void Start()
 		{

@@ -33,7 +33,7 @@ namespace Dradato.Unity.UI.Buttons {
 			if(labelFont == null){
 				labelFont = componentLabel.font;
 			}
-			if(labelText == null){
+			if(string.IsNullOrEmpty(labelText)){
 				labelText = componentLabel.text;
 			}
 		}

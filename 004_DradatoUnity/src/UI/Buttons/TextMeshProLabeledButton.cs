@@ -31,7 +31,7 @@ namespace Dradato.Unity.UI.Buttons {
 			if(componentLabel == null){
 				componentLabel = labelTransform.GetComponent<TextMeshProUGUI>();
 			}
-			if(labelText == null){
+			if(string.IsNullOrEmpty(labelText)){
 				labelText = componentLabel.text;
 			}
 		}

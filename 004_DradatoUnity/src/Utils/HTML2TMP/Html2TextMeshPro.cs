@@ -48,6 +48,7 @@ namespace Dradato.Unity.Utils.HTML2TMP
 		{
 			parser = new JsonParser(htmlTagsJsonPath, specialCharJsonPath, localeCodes);
 			this.converterOptions = converterOptions;
+			instance = this;
 		}
 
 		public virtual string ConvertToTextMeshPro(string path, string localeCode = "default")
@@ -131,7 +132,7 @@ namespace Dradato.Unity.Utils.HTML2TMP
 			// remove comments
 			if ((converterOptions & ConverterOption.RemoveComments) != 0)
 			{
-				htmlString = Regex.Replace(htmlString, @"<!-- .*? -->", @"");
+				htmlString = Regex.Replace(htmlString, @"<!-- [\s\S]*? -->", @"");
 			}
 
 			// replace \t by empty strings
