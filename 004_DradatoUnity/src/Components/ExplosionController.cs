@@ -91,8 +91,9 @@ namespace Dradato.Unity.Components
 			maxDifference = zoomSpeedMultiplier * Screen.width / 16;
 
 			//Stop the animation. Need to scroll manually 
-			if (animator != null)
+			if (animator != null) {
 				animator.speed = 0;
+			}
 			//If the variable currentAnimationTimeis not known, stop by the beginning of the animation
 			if (currentAnimationTime == -1) {
 				startAnimationTime = 0;
