@@ -65,6 +65,10 @@ namespace Tests.Dradato
             labeled.OnPointerUp(Pointer());
             Assert.Equal(Vector3.one, label.localScale);
             Assert.Equal(1, raised);
+            labeled.OnPointerDown(Pointer());
+            labeled.OnPointerExit(Pointer());
+            labeled.OnPointerUp(Pointer());
+            Assert.Equal((Vector3.one, 1), (label.localScale, raised));
 
             Font font = new Font();
             Sprite sprite = Sprite.Create(new Texture2D(4, 4, TextureFormat.RGB24, false), new Rect(0, 0, 4, 4), Vector2.zero);
@@ -103,6 +107,7 @@ namespace Tests.Dradato
             button.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 50);
             HitBoxController hitBox = button.gameObject.AddComponent<HitBoxController>();
             (hitBox.width, hitBox.height, hitBox.useParentWidth) = (20, 80, true);
+            typeof(HitBoxController).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hitBox, null);
             Engine.RunFrames(1);
             RectTransform zone = (RectTransform)button.transform.Find("ButtonHitBox");
             Assert.Equal(new Vector2(220, 80), zone.sizeDelta);

@@ -124,6 +124,11 @@ namespace Tests.Dradato
             Assert.Equal(new[] { 30f, 10f }, new[] { panorama.yawAngle, panorama.pitchAngle });
             Near(Quaternion.Euler(10f, 30f, 0f) * Vector3.forward, main.transform.rotation * Vector3.forward);
             Near(new Vector3(4f, 1f, 0f), main.transform.position);
+
+            // A node camera turned slightly left keeps its yaw within the limits.
+            panorama.changeCamera(Node("<camera type='Panorama' angle='0' yawMin='-30' yawMax='30'><transform><rotation x='0' y='-10' z='0'/></transform></camera>"), immediateChange: true);
+            Engine.RunFrames(1);
+            Assert.Equal(-10f, panorama.yawAngle, 2);
         }
 
         [Fact]

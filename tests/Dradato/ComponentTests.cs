@@ -168,6 +168,13 @@ namespace Tests.Dradato
             switcher.switchMaterials(MaterialSwitcher.MaterialState.Original);
             Engine.RunFrames(1);
             Assert.Equal(new[] { "steel", "rubber", "steel" }, switcher.getCurrentMaterialNames());
+            switcher.AlternateMaterials["Lid"] = null;
+            switcher.switchMaterials(MaterialSwitcher.MaterialState.Alternate);
+            Engine.RunFrames(1);
+            Assert.Equal(MaterialSwitcher.MaterialState.Alternate, switcher.State);
+            Assert.Equal(new[] { "glass", "glass", "steel" }, switcher.getCurrentMaterialNames());
+            switcher.switchMaterials(MaterialSwitcher.MaterialState.Original);
+            Engine.RunFrames(1);
 
             switcher.assignSingleAlternateMaterial(new[] { glass });
             switcher.switchMaterials(MaterialSwitcher.MaterialState.Alternate);

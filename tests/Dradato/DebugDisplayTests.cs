@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Dradato.Unity.Debugging;
 using UnityEngine;
@@ -55,6 +56,17 @@ namespace Tests.Dradato
             column = newestColumn(GUI.Textures[1]);
             Assert.Equal(new[] { Color.red }, column.Skip(1).Take(20).Distinct());
             Assert.Equal(new[] { Color.clear }, column.Skip(22).Take(40).Distinct());
+
+            // Two displays at a lower anchor: the second stacks above the first.
+            GameObject lower = new GameObject("LowerDebug");
+            lower.SetActive(false);
+            FPSMEMDisplay fps = lower.AddComponent<FPSMEMDisplay>();
+            TrisDisplay tris = lower.AddComponent<TrisDisplay>();
+            fps.displayAnchor = tris.displayAnchor = AbstractDebugDisplay.DisplayAnchor.LowerLeft;
+            lower.SetActive(true);
+            Engine.RunFrames(1);
+            FieldInfo rect = typeof(AbstractDebugDisplay).GetField("displayRect", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(new[] { 780f, 480f }, new[] { ((Rect)rect.GetValue(fps)).y, ((Rect)rect.GetValue(tris)).y });
         }
 
         [Fact]

@@ -98,6 +98,7 @@ namespace Tests.Dradato
             {
                 ("help", "\n - <b>[help]</b>\n - <b>[info]</b> - Shows the System info."),
                 ("help fps", "<b>USAGE: fps [newdmaxfps or -1]</b>\nShows or Changes the Max FPS."),
+                ("help quit", "<b>[CMD ERROR]:</b> Command 'quit' not found!"),
                 ("dlvl", "Current Debug Level is: INFO"),
                 ("dlvl warning", "Set Current Debug Level to: WARNING"),
                 ("dlvl loud", "<color=#ff0000ff><b>[CMD ERROR]:</b> No Debug Level: loud</color>"),

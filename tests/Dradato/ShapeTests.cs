@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Dradato.Unity.Animation;
 using Dradato.Unity.CaldaNix;
 using Dradato.Unity.DynamicShapes;
@@ -63,6 +64,11 @@ namespace Tests.Dradato
             Assert.Equal(2f, own.generatedMesh.vertices[1].x);
 
             Mesh ownMesh = own.generatedMesh;
+            Material ownMaterial = own.material, steel = new Material(null);
+            RectangleShape painted = Shape<RectangleShape>(setup: s => s.material = steel);
+            RectangleShapeUI paintedUI = Shape<RectangleShapeUI>(setup: s => s.material = steel);
+            UnityEngine.Object.Destroy(painted.gameObject);
+            UnityEngine.Object.Destroy(paintedUI.gameObject);
             UnityEngine.Object.Destroy(first.gameObject);
             Engine.RunFrames(1);
             Assert.True(shared != null);
@@ -70,7 +76,8 @@ namespace Tests.Dradato
             UnityEngine.Object.Destroy(second.gameObject);
             UnityEngine.Object.Destroy(own.gameObject);
             Engine.RunFrames(1);
-            Assert.True(shared == null && ownMesh == null);
+            Assert.True(shared == null && ownMesh == null && ownMaterial == null);
+            Assert.True(steel != null);
             Assert.Equal(2, VertexMeshPool.PoolReferences.Count);
             Assert.Empty(Engine.Exceptions);
         }
@@ -125,7 +132,8 @@ namespace Tests.Dradato
             RectangleShapeUI rectangle = Shape<RectangleShapeUI>(UpdateBehaviour.Vertices, s =>
             {
                 s.vertices = MathVertex.rectangle(100, 50);
-                s.gameObject.AddComponent<RectangleAnimInterface>();
+                RectangleAnimInterface added = s.gameObject.AddComponent<RectangleAnimInterface>();
+                typeof(AbstractVertextAnimInterface).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(added, null);
             });
             RectangleAnimInterface corners = rectangle.GetComponent<RectangleAnimInterface>();
             Engine.RunFrames(1);

@@ -102,8 +102,10 @@ namespace Dradato.Unity.Components
 				if(allInOne) {
 					mats = assignedMaterials[MaterialSwitcher.ALL_IN_ONE_REPLACE];
 				} else {
-					if(!assignedMaterials.TryGetValue(r.name, out mats))
+					if(!assignedMaterials.TryGetValue(r.name, out mats) || mats == null) {
 						DradatoApplicationLogger.Instance.error ("MaterialSwitcher - No Material for " + r.name + " found !");
+						continue;
+					}
 				}
 
 				r.materials = mats;

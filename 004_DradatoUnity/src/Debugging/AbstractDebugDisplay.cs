@@ -107,6 +107,9 @@ namespace Dradato.Unity.Debugging
 
     protected void initBackground()
     {
+      if( background != null )
+        DestroyImmediate( background );
+
       background = new Texture2D( displayWidth, displayHeight, TextureFormat.ARGB32, false );
 
       background.hideFlags = HideFlags.HideAndDontSave;
@@ -143,7 +146,9 @@ namespace Dradato.Unity.Debugging
       }
 
       if( isPreviousDisplayEnabled && previousDisplay.displayAnchor == displayAnchor )
-        y = previousDisplay.displayRect.y + previousDisplay.displayHeight;
+        y = ( displayAnchor == DisplayAnchor.LowerLeft || displayAnchor == DisplayAnchor.LowerRight )
+          ? previousDisplay.displayRect.y - displayHeight
+          : previousDisplay.displayRect.y + previousDisplay.displayHeight;
       
       // Re-Calc Display Rect
       displayRect = new Rect( x, y, displayWidth, displayHeight );

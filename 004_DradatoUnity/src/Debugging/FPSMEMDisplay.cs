@@ -214,6 +214,11 @@ namespace Dradato.Unity.Debugging
 
     private void initTextures()
     {
+      if( fpsGraph != null )
+        DestroyImmediate( fpsGraph );
+      if( memGraph != null )
+        DestroyImmediate( memGraph );
+
       //
       // Init FPS Graph - Texture
       //

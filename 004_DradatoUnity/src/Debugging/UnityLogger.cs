@@ -155,6 +155,9 @@ namespace Dradato.Unity.Debugging
     /// <see cref="ApplicationLogger.log(DebugLevel,string)"/>
     public override void log( DebugLevel lvl, string msg )
     {
+      // Unity Editor Console Log
+      logUnityEditor( lvl, msg );
+
       #region CONSOLE & FILE LOGGINGS
 
       // "all" Is a Reserved Debug Level for Special Outputs

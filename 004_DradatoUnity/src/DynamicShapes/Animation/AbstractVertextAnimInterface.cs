@@ -32,7 +32,7 @@ namespace Dradato.Unity.DynamicShapes.Animation
 
         protected virtual void Awake()
         {
-            hideFlags = HideFlags.DontSave;
+            hideFlags = HideFlags.None;
             vertexMesh = GetComponent<AbstractVertexMesh>();
 
             if (vertexMesh == null)
@@ -65,7 +65,7 @@ namespace Dradato.Unity.DynamicShapes.Animation
 
         protected void OnValidate()
         {
-            if (vertexMesh.updateBehaviour == UpdateBehaviour.Vertices && geometryFits)
+            if (vertexMesh != null && vertexMesh.updateBehaviour == UpdateBehaviour.Vertices && geometryFits)
             {
                 updateFromMe();
             }

@@ -40,7 +40,10 @@ namespace Dradato.Unity.DynamicShapes.Primitives
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            DestroyImmediate(material);
+            if (material != null && (material.hideFlags & HideFlags.DontSave) != 0)
+            {
+                DestroyImmediate(material);
+            }
         }
 
         #endregion

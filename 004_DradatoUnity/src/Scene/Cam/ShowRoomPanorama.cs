@@ -139,7 +139,7 @@ namespace Dradato.Unity.Scene.Cam
 				newTargetPoint = camdef.Transform.Position;
 				if (camdef.Transform.Rotation != null)
 				{
-					newYawAngle = camdef.Transform.Rotation.Value.eulerAngles.y;
+					newYawAngle = Mathf.DeltaAngle(0f, camdef.Transform.Rotation.Value.eulerAngles.y);
 				}
 			}
 			if (camdef.RotOffset != 0)

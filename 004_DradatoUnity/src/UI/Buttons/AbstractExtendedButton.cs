@@ -125,7 +125,9 @@ namespace Dradato.Unity.UI.Buttons {
 
 		protected virtual void updateBaseColors(){
 			if(baseImage != null){
-				if(isSelected){
+				if(!isInteractable){
+					baseImage.color = disabledColor;
+				}else if(isSelected){
 					baseImage.color = selectedColor;
 				}else{
 					baseImage.color = normalColor;
@@ -144,7 +146,7 @@ namespace Dradato.Unity.UI.Buttons {
 			for(int i=0;i<transformsForScaling.Count;i++){
 				transformsForScaling[i].localScale = preseveredScales[i];
 			}
-			if(interaction != null){
+			if(interaction != null && isMouseOver){
 				interaction.Invoke();
 			}
 		}

@@ -22,8 +22,8 @@ namespace Dradato.Unity.UI.Buttons {
             rectTransform = GetComponent<RectTransform>();
             //hitbox should not get smaller than rect
             if (rectTransform != null) {
-                width = Mathf.Max(width, rectTransform.sizeDelta.x);
-                height = Mathf.Max(height, rectTransform.sizeDelta.y);
+                width = useParentWidth ? width : Mathf.Max(width, rectTransform.sizeDelta.x);
+                height = useParentHeight ? height : Mathf.Max(height, rectTransform.sizeDelta.y);
             }
         }
 

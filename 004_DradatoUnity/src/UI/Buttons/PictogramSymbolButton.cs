@@ -76,7 +76,9 @@ namespace Dradato.Unity.UI.Buttons {
 
 		protected override void updateBaseColors(){
 			base.updateBaseColors();
-			if(isSelected){
+			if(!isInteractable){
+				componentSymbol.color = symbolDisabledColor;
+			}else if(isSelected){
 				componentSymbol.color = symbolSelectedColor;
 			}else{
 				componentSymbol.color = symbolNormalColor;

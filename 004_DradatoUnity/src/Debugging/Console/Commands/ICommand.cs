@@ -39,6 +39,8 @@ namespace Dradato.Unity.Debugging.Console.Commands {
 		public CommandResult execCommand(string[] parameters = null) {
 			if (parameters == null) {
 				return new CommandResult(MessageType.Output, shortInfo(), this);
+			} else if (!Console.Instance.CommandList.ContainsKey(parameters[0])) {
+				return new CommandResult(MessageType.Error, "Command '" + parameters[0] + "' not found!", this);
 			} else {
 				return new CommandResult(MessageType.Output, Console.Instance.CommandList[parameters[0]].help(), this);
 			}
