@@ -60,7 +60,7 @@ public class EcoItemView : MonoBehaviour {
 
   private int targetTotalSave, targetPowerSave, targetMoneySave, targetNoiseLevel;
   private int targetPYExisting, targetPYEco, targetMYExisting, targetMYEco, targetHDExisting, targetCostSliderExisting;
-  private float targetPayBack,targetHDEco;
+  private float targetPayBack,targetHDEco,targetRotationSpeed;
 
   private bool lerping;
   private float startTimeLerp, lerpDuration = 1.5f, percentLerp;
@@ -179,7 +179,7 @@ public class EcoItemView : MonoBehaviour {
       targetTotalSave = targetPowerSave = targetMoneySave = targetNoiseLevel = 0;
       targetPYExisting = targetPYEco = targetMYExisting = targetMYEco = 0;
       targetHDExisting = 0;
-      targetHDEco = targetPayBack = 0;
+      targetHDEco = targetPayBack = targetRotationSpeed = 0;
       targetCostSliderExisting = 0;
 
       blockedDisplayNextN = blockedDisplayPrevN = false;
@@ -197,6 +197,8 @@ public class EcoItemView : MonoBehaviour {
 
     if ((totalSaving < 0) || (powerSaving < 0) || moneySaving < 0) {
       Debug.LogError("NO MORE SAVING!!!");
+      // the calculator goes back to the speed whose values are shown
+      if(targetRotationSpeed>0){ ecoCalc.setEcoPowerAttributesBySpeed(targetRotationSpeed); }
       popUpContainer.transform.GetChild(0).gameObject.SetActive(true);
       popUpContainer.transform.GetChild(1).gameObject.SetActive(false);
       popUpContainer.SetActive(true); 
@@ -235,6 +237,7 @@ public class EcoItemView : MonoBehaviour {
     targetHDEco = ecoCalc.runningTimeDayEcoPump();
     targetNoiseLevel = (int) Math.Round(ecoCalc.getNoise());
     targetPayBack = ecoCalc.getPayback();
+    targetRotationSpeed = ecoCalc.RotationSpeed;
 
     // change Display NUMBER
     if(displayController!=null){

@@ -104,7 +104,7 @@ namespace Tests.Dradato
         public void DecryptorWithAWrongKeyOrMissingFileEndsWithoutResult()
         {
             string path = scrambled("asset.bin", Original);
-            Assert.Equal(0, decrypt(path, Encoding.ASCII.GetBytes("fedcba9876543210")).result.Length);
+            Assert.Null(decrypt(path, Encoding.ASCII.GetBytes("fedcba9876543210")).result);
             Assert.True(logged("ThreadedDecryptor: "));
             Assert.Null(decrypt("missing.bin", Key).result);
         }

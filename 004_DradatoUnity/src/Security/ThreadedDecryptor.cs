@@ -59,6 +59,7 @@ namespace Dradato.Unity.Security {
 			catch (Exception e)
 			{
 				UnityLogger.Instance.error("ThreadedDecryptor: "+e.Message);
+				msOutput = null;
 			}
 			ms = msOutput;
 		}
@@ -103,6 +104,7 @@ namespace Dradato.Unity.Security {
 			catch (System.Exception e)
 			{
 				UnityLogger.Instance.error("ThreadedDecryptor: "+e.Message);
+				msOutput = null;
 			}
 
 			ms = msOutput;
