@@ -352,9 +352,9 @@ public class EcoCalculation
 		Dictionary<string,object> tmp = new Dictionary<string,object>();
 		float vorschlag;
 
-		for (int i = 0; i < ecoPump.CompairPumpsTBL.List.Count; i++) {
+		for (int i = 0; i < ecoPump.ComparePumpsTBL.List.Count; i++) {
 			
-			tmp = ecoPump.CompairPumpsTBL.List[i];
+			tmp = ecoPump.ComparePumpsTBL.List[i];
 
 			foreach (KeyValuePair<string,object> kvp in tmp)
 			{

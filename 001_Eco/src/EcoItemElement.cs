@@ -25,12 +25,12 @@ public class EcoItemElement {
 	Sprite img;  
 	EcoItemElementCalcInfo generalInfoTBL;
 	EcoItemElementCalcInfo powerAttributesTBL;
-	EcoItemElementCalcInfo compairPumpsTBL;
+	EcoItemElementCalcInfo comparePumpsTBL;
   
 	public string Id {
 		get { return id; }
 	}
-	public int DisplayPanelindex {
+	public int DisplayPanelIndex {
 		get { return displayPanelIndex; }
 	}
 
@@ -73,8 +73,8 @@ public class EcoItemElement {
 	public EcoItemElementCalcInfo PowerAttributesTBL {
 		get { return powerAttributesTBL; }
 	}
-	public EcoItemElementCalcInfo CompairPumpsTBL {
-		get { return compairPumpsTBL; }
+	public EcoItemElementCalcInfo ComparePumpsTBL {
+		get { return comparePumpsTBL; }
 	}
 
 
@@ -95,7 +95,7 @@ public class EcoItemElement {
 		// their suffix.
 		generalInfoTBL = new EcoItemElementCalcInfo (Application.streamingAssetsPath + "/csv/" + id.Replace (" ", "_") + "_allgemeine_infos.csv");
 		powerAttributesTBL = new EcoItemElementCalcInfo (Application.streamingAssetsPath + "/csv/" + id.Replace (" ", "_") + "_drehzahlabhaengige_leistungsmerkmale.csv");
-		compairPumpsTBL = new EcoItemElementCalcInfo (Application.streamingAssetsPath + "/csv/" + id.Replace (" ", "_") + "_vergleichspumpen.csv");
+		comparePumpsTBL = new EcoItemElementCalcInfo (Application.streamingAssetsPath + "/csv/" + id.Replace (" ", "_") + "_vergleichspumpen.csv");
      
 	}
   

@@ -134,7 +134,7 @@ public class EcoItemView : MonoBehaviour {
     }
 
     // P fix
-    if(displayController!=null && itemElement.DisplayPanelindex==3){
+    if(displayController!=null && itemElement.DisplayPanelIndex==3){
       displayController.displayPText.text = ecoCalc.getP1().ToString();
     }
 
@@ -339,7 +339,7 @@ public class EcoItemView : MonoBehaviour {
     }
 
     // Display -> correct displaypanel as prefab created in item
-    displayPrefab = (GameObject)Instantiate(Resources.Load("Prefabs/Display"+itemElement.DisplayPanelindex.ToString()));
+    displayPrefab = (GameObject)Instantiate(Resources.Load("Prefabs/Display"+itemElement.DisplayPanelIndex.ToString()));
     displayPrefab.transform.SetParent(costContainer.transform.GetChild(1));
     displayPrefab.name="DisplayImg";
     displayPrefab.transform.localPosition = new Vector2(0, -(605f-130f));
@@ -349,14 +349,14 @@ public class EcoItemView : MonoBehaviour {
     displayController.up.onClick.AddListener(clickDisplayNextN);
     displayController.down.onClick.AddListener(clickDisplayPreviousN);
     
-    if(itemElement.DisplayPanelindex!=3){
+    if(itemElement.DisplayPanelIndex!=3){
       // onCLick on Display
       displayController.n1.onClick.AddListener(clickDisplayN1);
       displayController.n2.onClick.AddListener(clickDisplayN2);
       displayController.n3.onClick.AddListener(clickDisplayN3);
 
       // on CLick on Display info if there is one
-      if(itemElement.DisplayPanelindex!=4 && itemElement.DisplayPanelindex!=5 && itemElement.DisplayPanelindex!=7 ){
+      if(itemElement.DisplayPanelIndex!=4 && itemElement.DisplayPanelIndex!=5 && itemElement.DisplayPanelIndex!=7 ){
       displayController.info.onClick.AddListener(clickDisplayInfo);
       }
     }
@@ -431,7 +431,7 @@ public class EcoItemView : MonoBehaviour {
   public void clickDisplayNextFixN(){
 
     // only is shown for display3
-    if(itemElement.DisplayPanelindex!=3){
+    if(itemElement.DisplayPanelIndex!=3){
       return;
     }
 
@@ -454,7 +454,7 @@ public class EcoItemView : MonoBehaviour {
 
   public void clickDisplayPreviousFixN(){
     // only is shown for display3
-    if(itemElement.DisplayPanelindex!=3){
+    if(itemElement.DisplayPanelIndex!=3){
       return;
     }
 

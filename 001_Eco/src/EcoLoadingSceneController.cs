@@ -44,7 +44,7 @@ public class EcoLoadingSceneController : MonoBehaviour
         foreach (EcoItemElement itemEl in EcoContentXMLParser.Instance.ItemList)
         {
             StartCoroutine(itemEl.GeneralInfoTBL.loadAndParseTBLAsync());
-            StartCoroutine(itemEl.CompairPumpsTBL.loadAndParseTBLAsync());
+            StartCoroutine(itemEl.ComparePumpsTBL.loadAndParseTBLAsync());
             StartCoroutine(itemEl.PowerAttributesTBL.loadAndParseTBLAsync());
             StartCoroutine(itemEl.loadImg());
         }
@@ -61,7 +61,7 @@ public class EcoLoadingSceneController : MonoBehaviour
         {
             foreach (EcoItemElement itemEl in EcoContentXMLParser.Instance.ItemList)
             {
-                if (itemEl.Img == null || itemEl.GeneralInfoTBL.List == null || itemEl.CompairPumpsTBL.List == null || itemEl.PowerAttributesTBL.List == null)
+                if (itemEl.Img == null || itemEl.GeneralInfoTBL.List == null || itemEl.ComparePumpsTBL.List == null || itemEl.PowerAttributesTBL.List == null)
                 {
                     return false;
                 }

@@ -29,7 +29,7 @@ public class EcoSlider : MonoBehaviour {
         if (GetComponent<RectTransform>().localScale.x != 1) {
             GetComponent<RectTransform>().localScale = new Vector2(1, 1);
         }
-        string digitString = string.Format(digitNo, snapToCutomStep());
+        string digitString = string.Format(digitNo, snapToCustomStep());
         if(Application.systemLanguage == SystemLanguage.German || Application.systemLanguage == SystemLanguage.French) {
             digitString = digitString.Replace('.', ',');
         }
@@ -67,7 +67,7 @@ public class EcoSlider : MonoBehaviour {
         }
     }
 
-    public float snapToCutomStep() {
+    public float snapToCustomStep() {
         if (!this.sliderValues.CustomSteps) {
             return (float)System.Math.Round(this.slider.value, decimals);
         }

@@ -40,7 +40,7 @@ namespace Eco {
             {
                 get
                 {
-                    return privacyStatementContet;
+                    return privacyStatementContent;
                 }
             }
 
@@ -48,7 +48,7 @@ namespace Eco {
             private CalcViewContent calcView;
             private List<EcoItemElement> itemList = new List<EcoItemElement>();
             private Dictionary<string, EcoLabel> calcBaseContent = new Dictionary<string, EcoLabel>();
-            private Dictionary<string, EcoLabel> privacyStatementContet = new Dictionary<string, EcoLabel>();
+            private Dictionary<string, EcoLabel> privacyStatementContent = new Dictionary<string, EcoLabel>();
 
             private EcoLabel logoLink;
 
@@ -230,8 +230,8 @@ namespace Eco {
             {
                 XmlNode calcViewNode = rootNode.SelectSingleNode("/" + ROOT_NODE + "/privacy_statement_view");
 
-                privacyStatementContet.Add("title", new EcoLabel(calcViewNode.SelectSingleNode("title")));
-                privacyStatementContet.Add("info", new EcoLabel(calcViewNode.SelectSingleNode("info")));
+                privacyStatementContent.Add("title", new EcoLabel(calcViewNode.SelectSingleNode("title")));
+                privacyStatementContent.Add("info", new EcoLabel(calcViewNode.SelectSingleNode("info")));
             }
         }
 
