@@ -56,9 +56,9 @@ public class EcoCalcViewController : MonoBehaviour
 	{
 		float dy = 0;
 
-		foreach (Eco.EcoSliderValues rs in EcoContentXMLParser.Instance.CalcView.Sliders) {
+		foreach (Eco.EcoSliderValues sliderValues in EcoContentXMLParser.Instance.CalcView.Sliders) {
 			GameObject g = Instantiate (setupSliderPrefab);
-			g.GetComponent<EcoSlider> ().initSlider(rs);
+			g.GetComponent<EcoSlider> ().initSlider(sliderValues);
 
 			if (g.GetComponent<EcoScaler> ()) {
 				g.GetComponent<EcoScaler> ().maxWidthRef = transform.GetChild (0).GetComponent<RectTransform> ();

@@ -86,7 +86,7 @@ public class EcoCalculation
     	float minP = (float)Math.Round (powerDayComparePump ()- powerDayComparePump()*0.1f, 2);
     	Dictionary<string, object> tmp = new Dictionary<string, object>();
     
-        float vorzeitigerAbbruch = -1;
+        float nearestConsumptionDiff = -1;
 		foreach (Dictionary<string,object> e in ecoPump.PowerAttributesTBL.List) {
 			
 			if(!e.ContainsKey ("Laufzeit pro Tag")){
@@ -128,8 +128,8 @@ public class EcoCalculation
 
 			// n3 is the speed whose daily consumption lies nearest minP. The negative start value
 			// makes the first row always win.
-			if (Mathf.Abs (minP - Convert.ToSingle (e ["Verbrauch pro Tag"])) < vorzeitigerAbbruch || vorzeitigerAbbruch < 0) {
-				vorzeitigerAbbruch = Mathf.Abs (minP - Convert.ToSingle (e ["Verbrauch pro Tag"]));
+			if (Mathf.Abs (minP - Convert.ToSingle (e ["Verbrauch pro Tag"])) < nearestConsumptionDiff || nearestConsumptionDiff < 0) {
+				nearestConsumptionDiff = Mathf.Abs (minP - Convert.ToSingle (e ["Verbrauch pro Tag"]));
 				n3 = Convert.ToSingle(e ["n"]);
 			}
 

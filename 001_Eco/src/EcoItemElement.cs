@@ -78,10 +78,10 @@ public class EcoItemElement {
 	}
 
 
-	public EcoItemElement (string _id, int _displayImg, bool _isStartItem, EcoLabel _link, EcoLabel _subtitle, EcoLabel _info, EcoLabel _emailInfo, Dictionary<string, EcoLabel> _techData, Dictionary<string, EcoLabel> _materials)
+	public EcoItemElement (string _id, int _displayPanelIndex, bool _isStartItem, EcoLabel _link, EcoLabel _subtitle, EcoLabel _info, EcoLabel _emailInfo, Dictionary<string, EcoLabel> _techData, Dictionary<string, EcoLabel> _materials)
 	{
 		id = _id;
-		displayPanelIndex = _displayImg;
+		displayPanelIndex = _displayPanelIndex;
 		isStartItem = _isStartItem;
 		link = _link;
 		subtitle = _subtitle;

@@ -494,10 +494,10 @@ public class EcoItemView : MonoBehaviour {
 
 
   public void clickDisplayInfo(){
-    string z ="P";
-    if((int)ecoCalc.getP1()<1000) z+=" ";
-    if((int)ecoCalc.getP1()<100) z+=" ";
-    displayController.displayPText.text=z+((int)ecoCalc.getP1()).ToString();
+    string pText ="P";
+    if((int)ecoCalc.getP1()<1000) pText+=" ";
+    if((int)ecoCalc.getP1()<100) pText+=" ";
+    displayController.displayPText.text=pText+((int)ecoCalc.getP1()).ToString();
   }
 
 

@@ -22,7 +22,7 @@ public class EcoMainSceneController : MonoBehaviour
 
     private float targetCalcPos, targetItemPos;
     string emailText, currentEmailText;
-    bool set, isAnimating;
+    bool emailTextSet, isAnimating;
 
     void Awake()
     {
@@ -64,9 +64,9 @@ public class EcoMainSceneController : MonoBehaviour
             updatePanelsPos();
         }
 
-        if (!set && EcoLabelXMLParser.Instance != null) {
+        if (!emailTextSet && EcoLabelXMLParser.Instance != null) {
             emailText = EcoLabelXMLParser.Instance.getLabelText("email_body");
-            set = true;
+            emailTextSet = true;
         }
 
         animateViewToggle();
@@ -193,9 +193,9 @@ public class EcoMainSceneController : MonoBehaviour
     public void clickEmail()
     {
         ScreenCapture.CaptureScreenshot(Application.dataPath + "/ECOCHECK.png");
-        var p = Application.dataPath.Replace("/", @"\");
-        Debug.Log(p);
-        System.Diagnostics.Process.Start(@"explorer.exe","/root," + p);
+        var dataFolder = Application.dataPath.Replace("/", @"\");
+        Debug.Log(dataFolder);
+        System.Diagnostics.Process.Start(@"explorer.exe","/root," + dataFolder);
     }
     //Closes the PopUP
     public void closeMailPopUp()

@@ -16,7 +16,7 @@ public class EcoSlider : MonoBehaviour {
 
     private EcoSliderValues sliderValues;
 
-    private string digitNo;
+    private string digitFormat;
     private int decimals;
 
     // Start is called before the first frame update
@@ -29,7 +29,7 @@ public class EcoSlider : MonoBehaviour {
         if (GetComponent<RectTransform>().localScale.x != 1) {
             GetComponent<RectTransform>().localScale = new Vector2(1, 1);
         }
-        string digitString = string.Format(digitNo, snapToCustomStep());
+        string digitString = string.Format(digitFormat, snapToCustomStep());
         if(Application.systemLanguage == SystemLanguage.German || Application.systemLanguage == SystemLanguage.French) {
             digitString = digitString.Replace('.', ',');
         }
@@ -45,11 +45,11 @@ public class EcoSlider : MonoBehaviour {
         this.slider.wholeNumbers = sliderValues.WholeStep;
         this.slider.value = sliderValues.StartValue;
 
-        digitNo = "{0:0.00}";
+        digitFormat = "{0:0.00}";
         decimals = 2;
 
         if (sliderValues.Id.Contains("runtime")) {
-            digitNo = "{0:0}";
+            digitFormat = "{0:0}";
             decimals = 0;
             this.title.text = EcoLabelXMLParser.Instance.getLabelText("runtime_title");
             if (sliderValues.Id.Contains("hours")) {
@@ -59,7 +59,7 @@ public class EcoSlider : MonoBehaviour {
             }
         } else {
             if (sliderValues.Id.Contains("price")) {
-                digitNo = "{0:0.0}";
+                digitFormat = "{0:0.0}";
                 decimals = 1;
             }
             this.title.text = EcoLabelXMLParser.Instance.getLabelText(sliderValues.Id + "_title");

@@ -221,17 +221,17 @@ namespace Eco {
 
             private void parseCalcBaseContent()
             {
-                XmlNode calcViewNode = rootNode.SelectSingleNode("/" + ROOT_NODE + "/calc_base_view");
-                calcBaseContent.Add("title", new EcoLabel(calcViewNode.SelectSingleNode("title")));
-                calcBaseContent.Add("info", new EcoLabel(calcViewNode.SelectSingleNode("info")));
+                XmlNode calcBaseViewNode = rootNode.SelectSingleNode("/" + ROOT_NODE + "/calc_base_view");
+                calcBaseContent.Add("title", new EcoLabel(calcBaseViewNode.SelectSingleNode("title")));
+                calcBaseContent.Add("info", new EcoLabel(calcBaseViewNode.SelectSingleNode("info")));
             }
 
             private void parseDataPrivacyContent()
             {
-                XmlNode calcViewNode = rootNode.SelectSingleNode("/" + ROOT_NODE + "/privacy_statement_view");
+                XmlNode privacyStatementViewNode = rootNode.SelectSingleNode("/" + ROOT_NODE + "/privacy_statement_view");
 
-                privacyStatementContent.Add("title", new EcoLabel(calcViewNode.SelectSingleNode("title")));
-                privacyStatementContent.Add("info", new EcoLabel(calcViewNode.SelectSingleNode("info")));
+                privacyStatementContent.Add("title", new EcoLabel(privacyStatementViewNode.SelectSingleNode("title")));
+                privacyStatementContent.Add("info", new EcoLabel(privacyStatementViewNode.SelectSingleNode("info")));
             }
         }
 
@@ -258,7 +258,7 @@ namespace Eco {
             public System.Collections.IEnumerator loadAndParseDocAsync(Action ready)
             {
                 WWW data = new WWW(Application.streamingAssetsPath + "/labels.xml");
-                Debug.Log("[EcoContentXMLParser] loadDoc " + data.url);
+                Debug.Log("[EcoLabelXMLParser] loadDoc " + data.url);
 
                 yield return data;
 
