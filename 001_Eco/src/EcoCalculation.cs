@@ -147,7 +147,7 @@ public class EcoCalculation
     	float n2suggestion = (n3 - n1) / 2 + n1;
 
 		if (n2suggestion % 10 != 0) {
-			n2suggestion = (float)Math.Round (((n3 - n1) / 2 + n1)/10d)*10;
+			n2suggestion = (float)Math.Round (n2suggestion/10d)*10;
 		}
 
     	// Otherwise n2 is the table speed nearest the suggestion, and ties keep the earlier row.
@@ -203,7 +203,7 @@ public class EcoCalculation
 			Debug.LogError ("Pump not set!");
 		}
 
-		Dictionary<string,object> tmp = new Dictionary<string,object>();
+		Dictionary<string,object> tmp;
 		for (int i = 0; i < ecoPump.PowerAttributesTBL.List.Count; i++) {
 			tmp = ecoPump.PowerAttributesTBL.List[i];
 
@@ -349,7 +349,7 @@ public class EcoCalculation
 		// ties. Zero power or no pump returns earlier and keeps any previous choice. An empty
 		// table leaves comparePump null.
 		comparePump = null;
-		Dictionary<string,object> tmp = new Dictionary<string,object>();
+		Dictionary<string,object> tmp;
 		float vorschlag;
 
 		for (int i = 0; i < ecoPump.ComparePumpsTBL.List.Count; i++) {

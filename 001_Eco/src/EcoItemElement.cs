@@ -107,7 +107,7 @@ public class EcoItemElement {
 	public IEnumerator loadImg()
 	{
 		Texture2D tex = new Texture2D(2362, 1474, TextureFormat.RGB24, false);
-		string path = Application.streamingAssetsPath + "/Img/Pumps/" + id.Replace (" ", "_") + ".jpg";;
+		string path = Application.streamingAssetsPath + "/Img/Pumps/" + id.Replace (" ", "_") + ".jpg";
 
 		yield return File.Exists (path);
 		if (File.Exists (path)) {

@@ -93,8 +93,7 @@ public class EcoItemView : MonoBehaviour {
     float w = Screen.width - 30;
 
     // calc scale
-    float scaleValue = 1f;
-    scaleValue = h / 544;
+    float scaleValue = h / 544;
     if(w<994f) {w=994f;} // width not smaller allowed
 
     // set containers size
@@ -370,12 +369,12 @@ public class EcoItemView : MonoBehaviour {
     displayController.displayNText.text = ecoCalc.RotationSpeed.ToString();
 
     // Display Tech Data
-    GameObject tableTech =  Instantiate(tablePrefab) as GameObject;
+    GameObject tableTech =  Instantiate(tablePrefab);
     tableTech.GetComponent<EcoTable>().initTable(itemElement.TechData, techDataContainer, new Vector2(0f,-20f));
     tableTech.GetComponent<EcoRelativPositioning>().referenceObj=techDataContainer.transform.GetChild(0).gameObject;
 
     // Display Materials
-    GameObject tableMaterials =  Instantiate(tablePrefab) as GameObject;
+    GameObject tableMaterials =  Instantiate(tablePrefab);
     tableMaterials.GetComponent<EcoTable>().initTable(itemElement.Materials, materialsContainer, new Vector2(0f,-20f));
     tableMaterials.GetComponent<EcoRelativPositioning>().referenceObj=materialsContainer.transform.GetChild(0).gameObject;
 

@@ -155,8 +155,7 @@ namespace Eco {
 
             private void parseLogo()
             {
-                XmlNode _rootNode = rootNode.SelectSingleNode("/" + ROOT_NODE);
-                logoLink = new EcoLabel(_rootNode.SelectSingleNode("logo"));
+                logoLink = new EcoLabel(rootNode.SelectSingleNode("logo"));
             }
 
             private void parseCalcView()
@@ -175,7 +174,7 @@ namespace Eco {
                     float[] customSteps = null;
                     if (Convert.ToBoolean(sliderNodeList[i].Attributes["customSteps"].Value))
                     {
-                        customSteps = new float[(sliderNodeList[i].ChildNodes).Count];
+                        customSteps = new float[sliderNodeList[i].ChildNodes.Count];
                         for (int j = 0; j < sliderNodeList[i].ChildNodes.Count; j++)
                         {
                             customSteps[j] = float.Parse(sliderNodeList[i].ChildNodes[j].Attributes["value"].Value
