@@ -85,8 +85,7 @@ namespace ZenmeTra
 
         public static string assembleFilepathUrl(string filepath)
         {
-            string url = pathDataRW() + assembleEncFileSuffix(filepath);
-            return url;
+            return pathDataRW() + assembleEncFileSuffix(filepath);
         }
         public static string assembleEncFileSuffix(string filepath)
         {

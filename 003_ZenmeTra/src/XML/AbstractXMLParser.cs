@@ -213,9 +213,7 @@ namespace ZenmeTra.XML
 				return false ;
 			}
 			
-			XmlNode n = rootNode.SelectSingleNode("docHeader");
-		
-			header = new NodeDocHeader(n);
+			header = new NodeDocHeader(rootNode.SelectSingleNode("docHeader"));
 			
 			// A root without an XSDVersion attribute throws here instead of returning false.
 			if(header == null || ! VERSION.Equals(rootNode.Attributes["XSDVersion"].Value))
@@ -241,8 +239,7 @@ namespace ZenmeTra.XML
 			// resolver. The reader reports what it meets during Load through validateDocEventHandler.
 			settings.ValidationFlags = XmlSchemaValidationFlags.ProcessSchemaLocation;
 			settings.XmlResolver = new XmlUrlResolver();
-			ValidationEventHandler eventHandler = new ValidationEventHandler(validateDocEventHandler);
-			settings.ValidationEventHandler += eventHandler;
+			settings.ValidationEventHandler += validateDocEventHandler;
 			reader = XmlReader.Create(xmlFilename, settings);
 
 			// A local document is used, so the doc and rootNode fields set by loadDoc are left

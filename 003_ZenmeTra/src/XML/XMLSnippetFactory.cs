@@ -31,7 +31,7 @@ namespace ZenmeTra.XML{
 			// Only the last loaded snippet and its file are remembered for saveSnippet; calling
 			// saveSnippet before any loadSnippet throws because currentSnippet is null.
 			this.currentFile = file;
-			this.currentSnippet = (IXmlDocSnippet) Activator.CreateInstance<T>();
+			this.currentSnippet = Activator.CreateInstance<T>();
 			this.currentSnippet.loadSnippet(this.basePath + this.currentFile);
 			return (T) this.currentSnippet;
 		}

@@ -346,7 +346,7 @@ namespace  ZenmeTra.XML.Config
             this.width = int.Parse(node.Attributes["width"].Value);
             this.height = int.Parse(node.Attributes["height"].Value);
             if(node.Attributes["aspectRatio"] != null) {
-                configAspectRatio = (AspectRatio) EnumHelper<AspectRatio>.getEnumFromDesc(node.Attributes["aspectRatio"].Value);
+                configAspectRatio = EnumHelper<AspectRatio>.getEnumFromDesc(node.Attributes["aspectRatio"].Value);
             }
             else {
                 System.Console.WriteLine("attr: " + node.Attributes["displayNum"]);
@@ -355,11 +355,11 @@ namespace  ZenmeTra.XML.Config
            
             if (width > height) {
                 this.upright = false;
-                this.displayRes = (DisplayResolution) EnumHelper<DisplayResolution>.getEnumFromDesc(width.ToString()+"x"+ height.ToString());
+                this.displayRes = EnumHelper<DisplayResolution>.getEnumFromDesc(width.ToString()+"x"+ height.ToString());
             }
             else {
                 this.upright = true;
-                this.displayRes = (DisplayResolution) EnumHelper<DisplayResolution>.getEnumFromDesc(height.ToString() + "x" + width.ToString());
+                this.displayRes = EnumHelper<DisplayResolution>.getEnumFromDesc(height.ToString() + "x" + width.ToString());
             }
 
             this.displayResString = EnumHelper<AspectRatio>.GetDescFromEnum(this.displayRes);

@@ -314,8 +314,7 @@ namespace ZenmeTra.XML.Config
 
             foreach (XmlNode graph in graphs)
             {
-                ConfigGraphics con = new ConfigGraphics(graph);
-                graphics.Add(con);
+                graphics.Add(new ConfigGraphics(graph));
             }
             return true;
         }

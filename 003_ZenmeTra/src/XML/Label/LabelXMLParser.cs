@@ -71,12 +71,9 @@ namespace ZenmeTra.XML.Label
 		
 		public override void parseNodes() 
 		{
-			XmlNodeList labelNodeList;
-			
 			XmlNode labelsNode = this.rootNode.SelectSingleNode("/" + AbstractXMLParser.ROOT_NODE + "/"+ DOC_NODE + "/" + "labels");
-			labelNodeList = (labelsNode.SelectNodes("label"));
 			
-			foreach(XmlNode node in labelNodeList)
+			foreach(XmlNode node in labelsNode.SelectNodes("label"))
 			{				
 				this.labels[node.Attributes["id"].Value] = new Label(node);
 				
