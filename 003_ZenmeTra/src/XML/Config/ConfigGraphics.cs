@@ -315,10 +315,10 @@ namespace  ZenmeTra.XML.Config
 
         public ConfigGraphics(System.Xml.XmlNode node)
         {
-            this.initilize(node);
+            this.initialize(node);
         }
 
-        void initilize(System.Xml.XmlNode node)
+        void initialize(System.Xml.XmlNode node)
         {
             this.xmlNode = node;
             this.parseNodes();
@@ -362,7 +362,7 @@ namespace  ZenmeTra.XML.Config
                 this.displayRes = EnumHelper<DisplayResolution>.getEnumFromDesc(height.ToString() + "x" + width.ToString());
             }
 
-            this.displayResString = EnumHelper<AspectRatio>.GetDescFromEnum(this.displayRes);
+            this.displayResString = EnumHelper<DisplayResolution>.GetDescFromEnum(this.displayRes);
 
             this.createDisplayResLists();
 

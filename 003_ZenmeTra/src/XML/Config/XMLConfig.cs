@@ -16,7 +16,7 @@ namespace ZenmeTra.XML.Config
         {
             get
             {
-                if (instance == null) instatiate();
+                if (instance == null) instantiate();
                 return instance;
             }
         }
@@ -93,7 +93,7 @@ namespace ZenmeTra.XML.Config
 
         protected XMLConfig() { }
 
-        private static void instatiate()
+        private static void instantiate()
         {
             if (!File.Exists(PathDefinitions.pathUser() + FILE_NAME))
             {
