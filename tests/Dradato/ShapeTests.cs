@@ -17,7 +17,7 @@ namespace Tests.Dradato
         public ShapeTests()
         {
             Engine.Reset();
-            VertexMeshPool.destory();
+            VertexMeshPool.destroy();
         }
 
         // A shape as a scene holds it: its serialized fields are set before it wakes.

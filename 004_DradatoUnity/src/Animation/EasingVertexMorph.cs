@@ -9,18 +9,18 @@ namespace Dradato.Unity.Animation
         {
             Vector3[] animatedVertices = new Vector3[start.Length];
             double pos = easing(time, 0, 1, duration);
-            double xdiff;
+            double diff;
             for (int i = 0; i < start.Length; i++)
             {
                 animatedVertices[i] = new Vector3();
-                xdiff = end[i].x - start[i].x;
-                animatedVertices[i].x = (float)(start[i].x + xdiff * pos);
+                diff = end[i].x - start[i].x;
+                animatedVertices[i].x = (float)(start[i].x + diff * pos);
 
-                xdiff = end[i].y - start[i].y;
-                animatedVertices[i].y = (float)(start[i].y + xdiff * pos);
+                diff = end[i].y - start[i].y;
+                animatedVertices[i].y = (float)(start[i].y + diff * pos);
 
-                xdiff = end[i].z - start[i].z;
-                animatedVertices[i].z = (float)(start[i].z + xdiff * pos);
+                diff = end[i].z - start[i].z;
+                animatedVertices[i].z = (float)(start[i].z + diff * pos);
             }
             return animatedVertices;
         }

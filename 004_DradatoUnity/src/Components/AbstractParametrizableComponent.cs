@@ -42,8 +42,8 @@ namespace Dradato.Unity.Components {
 					targetType = typeof(double);
 				} else if (allowedParam.type.Equals("Vector2")) {
 					targetType = typeof(Vector2);
-					String[] json = currentParamValueTypePair.value.Split(',');
-					val = new Vector2(float.Parse(json[0], CultureInfo.InvariantCulture), float.Parse(json[1], CultureInfo.InvariantCulture));
+					String[] parts = currentParamValueTypePair.value.Split(',');
+					val = new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
 				} else if (allowedParam.type.Equals("xmlNode") && allowedParam.name.Equals("nodeCamera")){
 					targetType = fieldInfo.FieldType;
 					val = new NodeCamera(currentParamValueTypePair.innerNode);

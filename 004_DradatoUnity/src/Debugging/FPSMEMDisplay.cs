@@ -27,8 +27,8 @@ namespace Dradato.Unity.Debugging
 
     // FPS Config
     private float currentFps = 1;
-    private float peekMinFps = -1;        // Recent peek low
-    private float peekMaxFps = -1;        // Recent peek high
+    private float peakMinFps = -1;        // Recent peak low
+    private float peakMaxFps = -1;        // Recent peak high
 
     // RAM Config
     private uint currentMemMB;
@@ -109,8 +109,8 @@ namespace Dradato.Unity.Debugging
 
       currentFps = ( 1.0f / timeDelta );
 
-      if( currentFps < peekMinFps || peekMinFps == -1 )
-        peekMinFps = currentFps;
+      if( currentFps < peakMinFps || peakMinFps == -1 )
+        peakMinFps = currentFps;
 
       currentMilliSecPerFrame = (timeDelta) * 1000f;
 
@@ -122,8 +122,8 @@ namespace Dradato.Unity.Debugging
       // Update Graph Background Colors Every Second
       if( timeThreshold >= 1000f )
       {
-        if( currentFps > peekMaxFps )
-          peekMaxFps = currentFps;
+        if( currentFps > peakMaxFps )
+          peakMaxFps = currentFps;
 
         updateFPSGraph();
         updateMEMGraph();
@@ -315,7 +315,7 @@ namespace Dradato.Unity.Debugging
     {
       style.normal.textColor = fpsColor();
 
-      GUI.Label( fpsLabelRect, string.Format( "{0:0.} FPS ({1:0.0} ms) \tMin/Max: {2:0.}/{3:0.} FPS", currentFps, currentMilliSecPerFrame, peekMinFps, peekMaxFps ), style );
+      GUI.Label( fpsLabelRect, string.Format( "{0:0.} FPS ({1:0.0} ms) \tMin/Max: {2:0.}/{3:0.} FPS", currentFps, currentMilliSecPerFrame, peakMinFps, peakMaxFps ), style );
     }
 
     private void drawMEM()

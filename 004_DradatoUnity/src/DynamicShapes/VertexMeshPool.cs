@@ -165,7 +165,7 @@ namespace Dradato.Unity.DynamicShapes
         /// <summary>
         /// Destroys all shared meshes in the pool.
         /// </summary>
-        public static void destory()
+        public static void destroy()
         {
             List<MeshPoolReference> poolCopy = PoolReferences;
             poolChanged = true;

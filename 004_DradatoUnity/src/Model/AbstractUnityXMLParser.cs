@@ -54,9 +54,9 @@ namespace Dradato.Unity.Model
 				startPos = startPos + 2;
 			}
 			byte r = byte.Parse (value.Substring (startPos, 2), NumberStyles.HexNumber);
-			byte b = byte.Parse (value.Substring (startPos + 2, 2), NumberStyles.HexNumber);
-			byte g = byte.Parse (value.Substring (startPos + 4, 2), NumberStyles.HexNumber);
-			return new Color32 (r, b, g, a);
+			byte g = byte.Parse (value.Substring (startPos + 2, 2), NumberStyles.HexNumber);
+			byte b = byte.Parse (value.Substring (startPos + 4, 2), NumberStyles.HexNumber);
+			return new Color32 (r, g, b, a);
 		}
 	}
 }

@@ -79,10 +79,10 @@ namespace Dradato.Unity.Security {
 					UnityLogger.Instance.error("Unscramble - Wrong Header");
 					return msOutput;
 				}
-				int headerLength = new BinaryReader(inputFileStream).ReadInt32();
+				int bodyLength = new BinaryReader(inputFileStream).ReadInt32();
 				long position = inputFileStream.Position;
 
-				inputFileStream.Position = position+headerLength;
+				inputFileStream.Position = position+bodyLength;
 				
 				int data;
 				CryptoStream cryptStream = Cryptonite.createDecryptionStream(key, inputFileStream);
@@ -91,7 +91,7 @@ namespace Dradato.Unity.Security {
 				}
 				
 				inputFileStream.Position = position;
-				for(int i=0;i<headerLength;i++){
+				for(int i=0;i<bodyLength;i++){
 					data = inputFileStream.ReadByte();
 					msOutput.WriteByte( (byte)data );
 				}
@@ -107,10 +107,10 @@ namespace Dradato.Unity.Security {
 					UnityLogger.Instance.error("Unscramble - Wrong Header");
 					return msOutput;
 				}
-				int headerLength = new BinaryReader(scrambled).ReadInt32();
+				int bodyLength = new BinaryReader(scrambled).ReadInt32();
 				long position = scrambled.Position;
 
-				scrambled.Position = position+headerLength;
+				scrambled.Position = position+bodyLength;
 				
 				int data;
 				CryptoStream cryptStream = Cryptonite.createDecryptionStream(key, scrambled);
@@ -119,7 +119,7 @@ namespace Dradato.Unity.Security {
 				}
 				
 				scrambled.Position = position;
-				for(int i=0;i<headerLength;i++){
+				for(int i=0;i<bodyLength;i++){
 					data = scrambled.ReadByte();
 					msOutput.WriteByte( (byte)data );
 				}

@@ -191,7 +191,7 @@ namespace Dradato.Unity.IO.Serial
                 LibTcpSocketFactory.initNewDrehgeberSocket();
                 this.currentConnectionState = LibTcpSocketFactory.DrehgeberConnector.isConnected() ? ConnectionState.Ready : ConnectionState.Error;
 
-                LibTcpSocketFactory.internalCalibarationAndStartup();
+                LibTcpSocketFactory.internalCalibrationAndStartup();
 
             } 
             catch (Exception ex)

@@ -102,7 +102,7 @@ namespace Dradato.Unity.IO.TCP {
         /// <summary>
         /// Starts polling on the connector.
         /// </summary>
-        public static void internalCalibarationAndStartup() {
+        public static void internalCalibrationAndStartup() {
            drehgeberConnector.startPolling();
         }
     }

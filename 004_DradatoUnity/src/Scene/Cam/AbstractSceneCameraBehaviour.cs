@@ -14,6 +14,6 @@ namespace Dradato.Unity.Scene.Cam
 		/// <summary>
 		/// sets the field of view of the camera
 		/// </summary>
-		public abstract bool zoomFoV(float dist);
+		public abstract bool zoomFoV(float fieldOfView);
 	}
 }

@@ -290,13 +290,13 @@ namespace Dradato.Unity.Scene.Cam
 			return true;
 		}
 
-		public override bool zoomFoV(float dist)
+		public override bool zoomFoV(float fieldOfView)
 		{
-			theCamera.fieldOfView = dist;
+			theCamera.fieldOfView = fieldOfView;
 
 			foreach (var cam in additionalCameras)
 			{
-				cam.fieldOfView = dist;
+				cam.fieldOfView = fieldOfView;
 			}
 			return true;
 		}

@@ -179,7 +179,7 @@ namespace Dradato.Unity.Scene.Cam
 			return true;
 		}
 
-		public override bool zoomFoV(float dist)
+		public override bool zoomFoV(float fieldOfView)
 		{
 			return true;
 		}

@@ -41,7 +41,7 @@ namespace Dradato.Unity.UI.Buttons {
 		protected bool isMouseDown;
 
 		protected List<RectTransform> transformsForScaling;
-		protected List<Vector3> preseveredScales;
+		protected List<Vector3> preservedScales;
 		protected UnityEngine.UI.Image baseImage;
 
 		public Color NormalColor {
@@ -86,7 +86,7 @@ namespace Dradato.Unity.UI.Buttons {
 
 		protected override void Awake() {
 			transformsForScaling = new List<RectTransform>();
-			preseveredScales = new List<Vector3>();
+			preservedScales = new List<Vector3>();
 			baseImage = GetComponent<UnityEngine.UI.Image>();
 		}
 	
@@ -137,14 +137,14 @@ namespace Dradato.Unity.UI.Buttons {
 
 		protected virtual void handleMouseDown(){
 			for(int i=0;i<transformsForScaling.Count;i++){
-				preseveredScales[i] = transformsForScaling[i].localScale;
+				preservedScales[i] = transformsForScaling[i].localScale;
 				transformsForScaling[i].localScale = new Vector3(scaleOnMouseDown, scaleOnMouseDown, 1f);
 			}
 		}
 
 		protected virtual void handleMouseUp(){
 			for(int i=0;i<transformsForScaling.Count;i++){
-				transformsForScaling[i].localScale = preseveredScales[i];
+				transformsForScaling[i].localScale = preservedScales[i];
 			}
 			if(interaction != null && isMouseOver){
 				interaction.Invoke();
@@ -161,7 +161,7 @@ namespace Dradato.Unity.UI.Buttons {
 
 		protected void addToDefaultMouseDownScale(RectTransform rect){
 			transformsForScaling.Add(rect);
-			preseveredScales.Add(rect.localScale);
+			preservedScales.Add(rect.localScale);
 		}
 
 		protected override void OnCanvasGroupChanged(){

@@ -111,16 +111,16 @@ namespace Dradato.Unity.Debugging.Console.Commands {
 		}
 
 		public CommandResult execCommand(string[] parameters = null) {
-			string oden = "Off";
+			string state = "Off";
 
 			// no parameter - return current state
 			if (parameters == null) {
 				
 				if(UnityEngine.Application.runInBackground){
-					oden = "On";
+					state = "On";
 				}
 				
-				return new CommandResult(MessageType.Output, "Run In Background is : <b>" + oden + "</b>", this);
+				return new CommandResult(MessageType.Output, "Run In Background is : <b>" + state + "</b>", this);
 			}
 			
 			if(parameters[0].ToLower() == "y"){
@@ -130,10 +130,10 @@ namespace Dradato.Unity.Debugging.Console.Commands {
 				UnityEngine.Application.runInBackground = false;
 			}
 			if(UnityEngine.Application.runInBackground){
-				oden = "On";
+				state = "On";
 			}
 			
-			return new CommandResult(MessageType.Output, "Set 'Run In Background' to: " + oden, this);
+			return new CommandResult(MessageType.Output, "Set 'Run In Background' to: " + state, this);
 		}
 
 		public string shortInfo() {

@@ -313,7 +313,7 @@ public class ConfigCanvasController : MonoBehaviour
   /// <param name="parent">Parent transform.</param>
   /// <param name="pos">Position</param>
   /// <returns>The created dropdown.</returns>
-  public Dropdown createTextDropdown(XmlAttribute attr, List<string> optionList, string activeOption, Transform parent, Vector2 pos, string altervativeLabel = null)
+  public Dropdown createTextDropdown(XmlAttribute attr, List<string> optionList, string activeOption, Transform parent, Vector2 pos, string alternativeLabel = null)
   {
     GameObject dropDownObject = Instantiate (dropdownPrefab);
     // Attaches to the panel's transform before local position and scale are set, so both are
@@ -327,13 +327,13 @@ public class ConfigCanvasController : MonoBehaviour
     // The label shows the attribute's name unless an alternative label is passed.
     Text labelText = (dropDownObject.transform.GetChild(0)).GetComponent<Text>();
     // Enter Name to the Label:
-    if (altervativeLabel == null)
+    if (alternativeLabel == null)
     {
         labelText.text = attr.Name;
     }
     else
     {
-        labelText.text = altervativeLabel;
+        labelText.text = alternativeLabel;
     }
 
     // Set Label Text Color:
@@ -363,7 +363,7 @@ public class ConfigCanvasController : MonoBehaviour
   /// <param name="parent">Parent transform.</param>
   /// <param name="pos">Position.</param>
   /// <returns>The created textfield.</returns>
-  public InputField createTextInput(XmlAttribute attr, string value, Transform parent, Vector2 pos, string altervativeLabel = null)
+  public InputField createTextInput(XmlAttribute attr, string value, Transform parent, Vector2 pos, string alternativeLabel = null)
   {
     GameObject textFieldObject = Instantiate (textFieldPrefab);
     textFieldObject.transform.SetParent (parent);
@@ -374,13 +374,13 @@ public class ConfigCanvasController : MonoBehaviour
 
     Text labelText = (textFieldObject.transform.GetChild(0)).GetComponent<Text>();
     // Enter Name to the Label:
-    if (altervativeLabel == null)
+    if (alternativeLabel == null)
     {
         labelText.text = attr.Name;
     }
     else
     {
-        labelText.text = altervativeLabel;
+        labelText.text = alternativeLabel;
     }
 
     // Set Label Text Color:
@@ -411,7 +411,7 @@ public class ConfigCanvasController : MonoBehaviour
   /// <param name="parent">Parent transform.</param>
   /// <param name="pos">Position.</param>
   /// <returns>The created checkbox.</returns>
-  public Toggle createCheckbox(XmlAttribute attr, bool value, Transform parent, Vector2 pos, string altervativeLabel = null)
+  public Toggle createCheckbox(XmlAttribute attr, bool value, Transform parent, Vector2 pos, string alternativeLabel = null)
   {
     GameObject checkboxObject = Instantiate(checkboxPrefab);
     checkboxObject.transform.SetParent(parent);
@@ -426,13 +426,13 @@ public class ConfigCanvasController : MonoBehaviour
 
     Text labelText = (checkboxObject.transform.GetChild(0).GetChild(1)).GetComponent<Text>();
     // Enter Name to the Label:
-    if (altervativeLabel == null)
+    if (alternativeLabel == null)
     {
         labelText.text = attr.Name;
     }
     else
     {
-        labelText.text = altervativeLabel;
+        labelText.text = alternativeLabel;
     }
 
     // Set Label Text Color:

@@ -177,8 +177,8 @@ namespace Dradato.Unity.UI.Prefabs.Updater
 
             if (totalPercentageText != null)
             {
-                float progessPart = updateList.Count / 100f;
-                int percentage = (int)(Math.Ceiling(downloadCounter / progessPart));
+                float progressPart = updateList.Count / 100f;
+                int percentage = (int)(Math.Ceiling(downloadCounter / progressPart));
 
                 if (percentage < 0)
                 {
@@ -692,17 +692,17 @@ namespace Dradato.Unity.UI.Prefabs.Updater
 
             for (int i = 0; i < newDlifileList.Count; i++)
             {
-                bool hasUpdate = false;
+                bool upToDate = false;
 
                 for (int j = 0; j < oldDlifileList.Count; j++)
                 {
                     if (newDlifileList[i].path.Equals(oldDlifileList[j].path) && newDlifileList[i].md5.Equals(oldDlifileList[j].md5))
                     {
-                        hasUpdate = true;
+                        upToDate = true;
                     }
                 }
 
-                if (!hasUpdate)
+                if (!upToDate)
                 {
                     downloadQueue.Enqueue(newDlifileList[i]);
                     updateList.Add(newDlifileList[i]);
