@@ -161,7 +161,7 @@ namespace Dradato.Unity.Debugging
 
     private Color memColor()
     {
-      int maxMemoryMB = (int)SystemInfo.systemMemorySize;
+      int maxMemoryMB = SystemInfo.systemMemorySize;
 
       if( currentMemMB < maxMemoryMB * 0.50f )
         return good;
@@ -297,14 +297,14 @@ namespace Dradato.Unity.Debugging
     {
       const int maxFPS  = 60;
 
-      int y = Mathf.RoundToInt( (float)currentFps / (float)maxFPS * graphHeight );
+      int y = Mathf.RoundToInt( currentFps / (float)maxFPS * graphHeight );
 
       updateGraphTexture( fpsGraph, fpsColor(), y );
     }
 
     private void updateMEMGraph()
     {
-      int maxMemMB  = (int)SystemInfo.systemMemorySize;
+      int maxMemMB  = SystemInfo.systemMemorySize;
 
       int y = Mathf.RoundToInt( (float)currentMemMB / (float)maxMemMB * graphHeight );
 
@@ -320,7 +320,7 @@ namespace Dradato.Unity.Debugging
 
     private void drawMEM()
     {
-      int maxMemoryMB = (int)SystemInfo.systemMemorySize;
+      int maxMemoryMB = SystemInfo.systemMemorySize;
       
       style.normal.textColor = memColor();
 

@@ -42,8 +42,8 @@ namespace Dradato.Unity.Security {
 		}
 		
 		protected virtual void DecryptFileToMemory(string sInputFilename, byte[] sKey, byte[] sIv = null){
-			// Create a MemoryStream to hold the output file
-			MemoryStream msOutput = new MemoryStream();
+			// Holds the output file
+			MemoryStream msOutput;
 			
 			if (!System.IO.File.Exists(sInputFilename)){			
 				return;
@@ -66,8 +66,8 @@ namespace Dradato.Unity.Security {
 
 		[Obsolete("use Cryptonite.decryptString() or ThreadedDecryptor.DecryptFileToMemory(string sInputFilename,string sKey,string sIv)")]
 		protected virtual void DecryptFileToMemory(string sInputFilename, byte[] sKey, byte[] sIv, bool asString){
-			// Create a MemoryStream to hold the output file      
-			MemoryStream msOutput = new MemoryStream();
+			// Holds the output file
+			MemoryStream msOutput;
 			if (!File.Exists(sInputFilename)){			
 				return;
 			}

@@ -375,8 +375,7 @@ namespace Dradato.Unity.Debugging.Console
       //  ( KeyCode ^ released ) will cause a new character insert to the input
       //  component, which then will be removed by this workaround method.
       //
-      string cleansedVal = this.inputComponent.text.Replace("^", "");
-      this.inputComponent.text = cleansedVal;
+      this.inputComponent.text = this.inputComponent.text.Replace("^", "");
     }
 
     #endregion

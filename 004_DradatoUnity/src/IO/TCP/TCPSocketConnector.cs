@@ -174,7 +174,7 @@ namespace Dradato.Unity.IO.TCP {
             {
                 return;
             }
-            UnityLogger.Instance.info("Drehgeber Connector - stopPolling" + this.serverHostname); ;
+            UnityLogger.Instance.info("Drehgeber Connector - stopPolling" + this.serverHostname);
             this.pollObject.shutdown();
             this.pollThread.Join();
         }
@@ -239,7 +239,6 @@ namespace Dradato.Unity.IO.TCP {
                             new string[] { System.Environment.NewLine },
                             System.StringSplitOptions.None
                         );
-                        int numberOfLines = lines.Length;
                         int lastNumberValue = int.Parse(lines.Last(line => line.Length > 0));
 
 

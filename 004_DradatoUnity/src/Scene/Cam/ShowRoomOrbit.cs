@@ -194,7 +194,7 @@ namespace Dradato.Unity.Scene.Cam
 		public override void changeCamera(NodeCamera camdef, float offset = 0.0f, bool useRotation = false, bool immediateChange = false)
 		{
 			Vector3? newTargetPoint = null;
-			float newPitchAngle = pitchAngleTarget;
+			float newPitchAngle;
 			float newYawAngle = yawAngleTarget;
 			float dist = camdef.Distance;
 			newPitchAngle = camdef.Angle;
@@ -267,8 +267,7 @@ namespace Dradato.Unity.Scene.Cam
 			direction = rotation * Vector3.forward * radius;
 
 			anchorPosition = anchorPositionTarget;
-			Vector3 position = anchorPosition + direction;
-			theCamera.transform.position = position;
+			theCamera.transform.position = anchorPosition + direction;
 		}
 		public void startAutoOrbitMode()
 		{

@@ -127,7 +127,7 @@ namespace Dradato.Unity.Scene.Cam
 		public override void changeCamera(NodeCamera camdef, float offset = 0.0f, bool useRotation = false, bool immediateChange = false)
 		{
 			Vector3? newTargetPoint = null;
-			float newPitchAngle = pitchAngleTarget;
+			float newPitchAngle;
 			float newYawAngle = yawAngleTarget;
 			newPitchAngle = camdef.Angle;
 			pitchMinAngle = camdef.MinAngle;

@@ -46,7 +46,7 @@ namespace Dradato.Unity.UI.Buttons {
 
         private void createHitZone() {
             GameObject ho = new GameObject("ButtonHitBox");
-            hitzoneRectTransform = ho.AddComponent<RectTransform>() as RectTransform;
+            hitzoneRectTransform = ho.AddComponent<RectTransform>();
             hitzoneRectTransform.SetParent(transform);
             hitzoneRectTransform.localPosition = Vector3.zero;
             hitzoneRectTransform.localScale = Vector3.one;

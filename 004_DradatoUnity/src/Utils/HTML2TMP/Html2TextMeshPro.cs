@@ -78,8 +78,7 @@ namespace Dradato.Unity.Utils.HTML2TMP
 			using (var client = new WebClient { Encoding = Encoding.UTF8 })
 			{
 				htmlPath = path;
-				string htmlString = client.DownloadString(path);
-				return htmlString;
+				return client.DownloadString(path);
 			}
 		}
 
