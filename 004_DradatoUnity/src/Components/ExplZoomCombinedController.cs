@@ -11,7 +11,7 @@ namespace Dradato.Unity.Components {
 			set{ this.isExplosionMode=value; }
 		}
 
-        protected float currentZoomValue = 60f;
+        protected float currentZoomValue = DEFAULT_ZOOM_VALUE;
         public float CurrentZoomValue
         {
             get { return this.currentZoomValue; }

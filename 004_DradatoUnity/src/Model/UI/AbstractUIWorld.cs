@@ -62,7 +62,7 @@ namespace Dradato.Unity.Model.UI
 		/// </summary>
 		protected void parseCamera(XmlNode node)
 		{
-			var cameranode = node.SelectSingleNode("camera");
+			var cameranode = node.SelectSingleNode(NodeCamera.NODE_NAME);
 			if (cameranode != null)
 			{
 				camera = new NodeCamera(cameranode);
@@ -86,7 +86,7 @@ namespace Dradato.Unity.Model.UI
 		protected void parseAssets(XmlNode node)
 		{
 			assets = new List<NodeAsset>();
-			foreach (XmlNode assetnode in node.SelectNodes("asset"))
+			foreach (XmlNode assetnode in node.SelectNodes(NodeAsset.NODE_NAME))
 			{
 				assets.Add(new NodeAsset(assetnode, XMLUnityUI.Instance.Creator));
 			}

@@ -50,7 +50,7 @@ namespace Dradato.Unity.Model.UI
 		private void parseViews(XmlNode node)
 		{
 			this.views = new List<UIWorldView>();
-			foreach (XmlNode viewnode in node.SelectNodes("view")) 
+			foreach (XmlNode viewnode in node.SelectNodes(UIWorldView.NODE_NAME)) 
 			{
 				this.views.Add(new UIWorldView(viewnode));
 			}

@@ -37,12 +37,12 @@ namespace Dradato.Unity.Utils.HTML2TMP
 
 		public Html2TextMeshPro Instance { get { return instance; } }
 
-		protected ConverterOption converterOptions = ConverterOption.RemoveComments | ConverterOption.RemoveHeaderAndFooter;
+		protected ConverterOption converterOptions = DEFAULT_OPTION;
 
 		public Html2TextMeshPro(
 			string htmlTagsJsonPath,
 			string specialCharJsonPath,
-			ConverterOption converterOptions = ConverterOption.RemoveComments | ConverterOption.RemoveHeaderAndFooter,
+			ConverterOption converterOptions = DEFAULT_OPTION,
 			params string[] localeCodes
 		)
 		{
