@@ -20,7 +20,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E1_LoadingSwitchesToMainInTheSystemOrForcedLanguage()
+        public void LoadingSwitchesToMainInTheSystemOrForcedLanguage()
         {
             EcoApp.Start("de-DE");
             Assert.Equal("Main", SceneManager.ActiveSceneName);
@@ -42,7 +42,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E2_SlidersShowTheirLabelsFormattedValuesAndSnapToCustomSteps()
+        public void SlidersShowTheirLabelsFormattedValuesAndSnapToCustomSteps()
         {
             EcoApp.Start();
             Assert.Equal("How much does an eco pump save?", EcoApp.Value("Content/Subtitle"));
@@ -63,7 +63,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E3_CalculateAnimatesTheSavingsOfTheEcoPump()
+        public void CalculateAnimatesTheSavingsOfTheEcoPump()
         {
             EcoApp.Start();
             EcoApp.Run("press CalcBtn", "frames 45");
@@ -89,7 +89,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E3_APriceOfZeroIsRefused()
+        public void APriceOfZeroIsRefused()
         {
             EcoApp.Start();
             EcoApp.Run("slider price 0", "press CalcBtn", "frames 100");
@@ -104,7 +104,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E3_TheCalculationNeedsAComparisonPumpAndReadsItsRowLazily()
+        public void TheCalculationNeedsAComparisonPumpAndReadsItsRowLazily()
         {
             EcoApp.Start();
             EcoItemElement pump = EcoContentXMLParser.Instance.ItemList.Find(e => e.Id == "EcoLine 25-6");
@@ -120,7 +120,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E4_TheMenuSelectsPumpsAndScrolls()
+        public void TheMenuSelectsPumpsAndScrolls()
         {
             EcoApp.Start();
             calculate();
@@ -145,7 +145,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E5_TheSpeedDisplayStepsThroughTheSpeedTable()
+        public void TheSpeedDisplayStepsThroughTheSpeedTable()
         {
             EcoApp.Start();
             calculate();
@@ -179,7 +179,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E5_DisplayThreeCyclesTheSuggestedSpeedsWithP()
+        public void DisplayThreeCyclesTheSuggestedSpeedsWithP()
         {
             EcoApp.Start();
             calculate();
@@ -202,7 +202,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E6_NoSavingPopupAndNotEnoughPowerOverlay()
+        public void NoSavingPopupAndNotEnoughPowerOverlay()
         {
             EcoApp.Start();
             calculate();
@@ -223,7 +223,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E7_CostAndInfoToggleWithTechDataAndMaterialsTables()
+        public void CostAndInfoToggleWithTechDataAndMaterialsTables()
         {
             EcoApp.Start();
             calculate();
@@ -242,7 +242,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E8_OverlaysOpenAndCloseAndBackReturnsToTheCalcView()
+        public void OverlaysOpenAndCloseAndBackReturnsToTheCalcView()
         {
             EcoApp.Start();
             calculate();
@@ -264,7 +264,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E9_LogoAndWebsiteOpenTheirLinks()
+        public void LogoAndWebsiteOpenTheirLinks()
         {
             EcoApp.Start();
             EcoApp.Run("press PrivacyBtnCalc", "press LogoBtn");
@@ -276,7 +276,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E10_EmailWritesTheScreenshotAndOpensTheDataFolder()
+        public void EmailWritesTheScreenshotAndOpensTheDataFolder()
         {
             EcoApp.Start();
             Assert.False(EcoApp.Open("MailPopUp"));
@@ -308,7 +308,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E11_EscapeQuits()
+        public void EscapeQuits()
         {
             EcoApp.Start();
             Assert.False(Engine.QuitRequested);
@@ -317,7 +317,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E12_TheLayoutFollowsTheScreenSize()
+        public void TheLayoutFollowsTheScreenSize()
         {
             EcoApp.Start();
             EcoApp.Run("screen 1280 800");
@@ -352,7 +352,7 @@ namespace Tests.Eco
         }
 
         [Fact]
-        public void E13_PaletteColoursAndLabelTexts()
+        public void PaletteColoursAndLabelTexts()
         {
             EcoApp.Start("de-DE");
             calculate();
