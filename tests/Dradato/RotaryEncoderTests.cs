@@ -73,7 +73,7 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void D17_SerialEncoderReadsFramesCalibratesTimesOutReconnectsAndCloses()
+        public void SerialEncoderReadsFramesCalibratesTimesOutReconnectsAndCloses()
         {
             Engine.Reset();
             Workspace.Reset();
@@ -129,7 +129,7 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void D17_ScanningWalksThePortsUntilOneAnswers()
+        public void ScanningWalksThePortsUntilOneAnswers()
         {
             Engine.Reset();
             Workspace.Reset();
@@ -163,7 +163,7 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void D18_UtilityControllerConnectsPollsCalibratesAndCloses()
+        public void UtilityControllerConnectsPollsCalibratesAndCloses()
         {
             Engine.Reset();
             Workspace.Reset();
@@ -196,7 +196,7 @@ namespace Tests.Dradato
         }
 
         [Fact]
-        public void D18_AUtilityThatIsNotReadyLeavesTheControllerInError()
+        public void AUtilityThatIsNotReadyLeavesTheControllerInError()
         {
             Engine.Reset();
             Workspace.Reset();
